@@ -1,0 +1,42 @@
+using Assets.Game.Enums;
+using UnityEngine;
+
+namespace Assets.Game.Contracts
+{
+    /// <summary>
+    /// Стек удаляемых шариков
+    /// </summary>
+    public class BallStack
+    {
+        public int Count;
+        public Ball[] Index = new Ball[BallCollection.MaxBallCount];
+
+        public BallStack()
+        {
+        }
+
+        /// <summary>
+        /// Old references stay in Index but are ignored past Count.
+        /// </summary>
+        public void Clear()
+        {
+            Count = 0;
+        }
+
+        /// <summary>
+        /// Holds at most MaxBallCount pushes between Clears.
+        /// </summary>
+        public void Push(Ball ball)
+        {
+            Index[Count] = ball;
+            Count += 1;
+        }
+
+        public Ball Pop()
+        {
+            // Callers must ensure Count is above 0.
+            Count--;
+            return Index[Count];
+        }
+    }
+}
