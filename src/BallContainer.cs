@@ -153,6 +153,7 @@ public class BallContainer : MonoBehaviour
     {
         Instanse = this;
         GamePrefs.Init();
+        AdHelper.Init();
         _tr = gameObject.transform;
 
         _machines.Clear();

@@ -1,4 +1,3 @@
-using Assets.Game.Enviroments.CameraShake;
 using System;
 using TMPro;
 using UnityEngine;
@@ -17,7 +16,7 @@ namespace Assets.Game.Enviroments
 
         private TextMeshProUGUI _text;
 
-        private CameraShake.CameraShake _shaker;
+        private CameraShake _shaker;
 
         public bool ResetPositionOnStop;
 
@@ -26,7 +25,7 @@ namespace Assets.Game.Enviroments
             Instanse = this;
             if(_shaker == null)
             {
-                _shaker = gameObject.GetComponent<CameraShake.CameraShake>();
+                _shaker = gameObject.GetComponent<CameraShake>();
             }
 
             if (_text == null)

@@ -1,14 +1,13 @@
 using Assets.Game.Contracts;
 using Assets.Game.Enums;
 using Assets.Game.Enviroments;
-using Assets.Game.Enviroments.CameraShake;
+using static Assets.Game.Enviroments.CameraShake;
 using Assets.Game.Helpers;
 using Assets.Game.Machines.Base;
 using Assets.Game.Queue;
-using Assets.Game.Service;
 using Assets.Game.Tools;
 using Assets.Game.UI;
-using Assets.Game.UI.Controls.BombButton;
+using static Assets.Game.UI.Controls.BombButton;
 using Assets.Game.UI.Frames;
 using System;
 using UnityEngine;

@@ -4,7 +4,7 @@ using Assets.Game.Enums;
 using Assets.Game.Enviroments;
 using Assets.Game.Tools;
 using Assets.Game.UI;
-using Assets.Game.UI.Controls.BombButton;
+using static Assets.Game.UI.Controls.BombButton;
 using Assets.Game.UI.Frames;
 using System;
 using System.Collections.Generic;
@@ -267,7 +267,7 @@ namespace Assets.Game.Queue
 
             _queue.Clear();
 
-            SelectedBall = BallContainer.Instanse.CreateBall(Instanse.BallSource.position, gameObject.transform, BallState.Queue, SpecState.Simple);
+            SelectedBall = BallContainer.Instanse.CreateBall(Instanse.BallSource.position, gameObject.transform, BallState.Queue, SpecState.Simple, null, 0);
             SelectedBall.SetLayer(LayerType.Queued);
 
             for (int i = 0; i < 4; i++)
@@ -357,7 +357,7 @@ namespace Assets.Game.Queue
 
         private void AppendNextToQueue(Vector3 pos)
         {
-            Ball ball = BallContainer.Instanse.CreateBall(pos, gameObject.transform, BallState.Queue, SpecState.Simple);
+            Ball ball = BallContainer.Instanse.CreateBall(pos, gameObject.transform, BallState.Queue, SpecState.Simple, null, 0);
             ball.SetLayer(LayerType.Queue);
             _queue.Add(ball);
         }

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Assets.Game.Helpers;
 using Assets.Game.Enums;
-using Assets.Game.Enviroments.CameraShake;
+using static Assets.Game.Enviroments.CameraShake;
 
 namespace Assets.Game.UI
 {

@@ -4,7 +4,6 @@ using Assets.Game.Queue;
 using Assets.Game.Tools;
 using TMPro;
 using UnityEngine;
-using Assets.Game.UI.Frames.Dialogs;
 using Assets.Game.Contracts;
 
 namespace Assets.Game.UI.Controls

@@ -1,6 +1,7 @@
 using System;
 using Assets.Game.Enums;
 using Assets.Game.Tools;
+using Assets.Game.UI.Frames;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

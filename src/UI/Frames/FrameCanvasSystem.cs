@@ -40,13 +40,6 @@ namespace Assets.Game.UI.Frames
         {
             Instanse = this;
             GameObject test = gameObject.transform.FindChild("TestFrame").gameObject;
-            // With TestFrame active in the scene the frame list is never built, so later calls
-            // that touch _frames would fail.
-            if (test.activeSelf)
-            {
-                return;
-            }
-
             if (this._frames == null)
             {
                 FrameBase[] fbs = new FrameBase[11];
@@ -60,6 +53,13 @@ namespace Assets.Game.UI.Frames
                 }
 
                 this._frames = fbs;
+            }
+
+            // With TestFrame active in the scene its developer frame drives the game, so no frame
+            // is shown here; the frame list is still built for it.
+            if (test.activeSelf)
+            {
+                return;
             }
 
             this.OnLanguageChanged();

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Game.Machines;
 using System;
-using Assets.Game.UI.Managers;
 using Assets.Game.Contracts;
 using Assets.Game.Enums;
 

@@ -1,4 +1,5 @@
 using System;
+using Assets.Game.Enums;
 using Assets.Game.Machines;
 using Assets.Game.Tools;
 using Assets.Game.UI.Controls;
@@ -88,7 +89,7 @@ namespace Assets.Game.UI.Frames
             for (int i = 0; i < _buttons.Count; i++)
             {
                 ShopItemButton b = _buttons[i];
-                if (b.Type == ShopItemType.Free)
+                if (b.Type == PurchaseType.freebombs)
                 {
                     b.gameObject.SetActive(AdHelper.HasVideo());
                 }

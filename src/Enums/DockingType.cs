@@ -1,0 +1,9 @@
+namespace Assets.Game.Enums
+{
+    public enum DockingType
+    {
+        None,
+        Left,
+        Right
+    }
+}
