@@ -30,6 +30,7 @@ namespace Host
         private static readonly List<GameObject> Roots = new List<GameObject>();
         private static GameObject _canvas;
         private static Camera _camera;
+        private static LaserBeam _launcher;
 
         public static void Build(string test)
         {
@@ -67,16 +68,16 @@ namespace Host
             container.CameraTr = cameraGo.transform;
             container.BallMaterials = Art<Material>("Ball", 11);
             container.BallSprites = Art<Sprite>("Ball", 11);
-            container.BombCheck = Art<Material>("BombCheck", 1)[0];
-            container.BombUncheck = Art<Material>("BombUncheck", 1)[0];
-            container.ElectroCheck = Art<Material>("ElectroCheck", 1)[0];
-            container.ElectroUncheck = Art<Material>("ElectroUncheck", 1)[0];
-            container.SimpleMesh = Art<Mesh>("Simple", 1)[0];
-            container.SpecialMesh = Art<Mesh>("Special", 1)[0];
-            container.BombSpriteOn = Art<Sprite>("BombOn", 1)[0];
-            container.BombSpriteOff = Art<Sprite>("BombOff", 1)[0];
-            container.ElectoSpriteOn = Art<Sprite>("ElectroOn", 1)[0];
-            container.ElectoSpriteOff = Art<Sprite>("ElectroOff", 1)[0];
+            container.BombCheck = New<Material>("BombCheck");
+            container.BombUncheck = New<Material>("BombUncheck");
+            container.ElectroCheck = New<Material>("ElectroCheck");
+            container.ElectroUncheck = New<Material>("ElectroUncheck");
+            container.SimpleMesh = New<Mesh>("Simple");
+            container.SpecialMesh = New<Mesh>("Special");
+            container.BombSpriteOn = New<Sprite>("BombOn");
+            container.BombSpriteOff = New<Sprite>("BombOff");
+            container.ElectoSpriteOn = New<Sprite>("ElectroOn");
+            container.ElectoSpriteOff = New<Sprite>("ElectroOff");
 
             var explosions = Obj(null, "ExplosionContainer", typeof(ExplosionContainer)).GetComponent<ExplosionContainer>();
             explosions.ExplosionPrefub = Explosion("Explosion", SpecState.Simple);
@@ -111,7 +112,7 @@ namespace Host
             {
                 Obj(launcher.gameObject, "Line" + i, typeof(LineRenderer)).SetActive(false);
             }
-            queue.Launcher = launcher;
+            queue.Launcher = _launcher = launcher;
             Trigger(Obj(queue.gameObject, "BottomWall", typeof(BottomWall), typeof(BoxCollider2D)).At(0, -265), 600, 40);
 
             _canvas = Obj(null, "FrameCanvas", typeof(RectTransform), typeof(Canvas), typeof(FrameCanvasSystem));
@@ -173,8 +174,8 @@ namespace Host
             combo.GetComponent<Animation>().AddClip(new AnimationClip { length = 1 }, "ComboAnimation");
             Obj(game, "Modifier", typeof(TextMeshProUGUI), typeof(Modifier), typeof(CameraShake)).GetComponent<TextMeshProUGUI>().enabled = false;
             var columns = Obj(game, "GameFrameColumns", typeof(GameFrameColumns));
-            columns.GetComponent<GameFrameColumns>().Trail1 = Art<Sprite>("Trail1", 1)[0];
-            columns.GetComponent<GameFrameColumns>().Trail2 = Art<Sprite>("Trail2", 1)[0];
+            columns.GetComponent<GameFrameColumns>().Trail1 = New<Sprite>("Trail1");
+            columns.GetComponent<GameFrameColumns>().Trail2 = New<Sprite>("Trail2");
             for (int c = 0; c < 3; c++)
             {
                 var column = Obj(columns, "Column" + c).At(-120 + 120 * c, -400);
@@ -241,8 +242,8 @@ namespace Host
 
             var language = Frame<LanguageFrame>("LanguageFrame");
             var languageFrame = language.GetComponent<LanguageFrame>();
-            languageFrame.ActiveSprite = Art<Sprite>("LangActive", 1)[0];
-            languageFrame.NotActiveSprite = Art<Sprite>("LangNotActive", 1)[0];
+            languageFrame.ActiveSprite = New<Sprite>("LangActive");
+            languageFrame.NotActiveSprite = New<Sprite>("LangNotActive");
             languageFrame.ActiveColor = Color.white;
             languageFrame.NotActiveColor = Color.gray;
             Key(language, "Menu_Language");
@@ -259,8 +260,8 @@ namespace Host
             var winFrame = win.GetComponent<WinFrame>();
             winFrame.ActiveColor = winFrame.ActiveTextColor = Color.white;
             winFrame.NotActiveColor = winFrame.NotActiveTextColor = Color.gray;
-            winFrame.ActiveButtonSprite = Art<Sprite>("ButtonActive", 1)[0];
-            winFrame.NotActiveButtonSprite = Art<Sprite>("ButtonNotActive", 1)[0];
+            winFrame.ActiveButtonSprite = New<Sprite>("ButtonActive");
+            winFrame.NotActiveButtonSprite = New<Sprite>("ButtonNotActive");
             Key(win, "Menu_Win");
             Txt(win, "LevelText");
             Obj(Btn(win, "NextButton", "Menu_Next"), "ButtonImage", typeof(Image));
@@ -270,8 +271,8 @@ namespace Host
             stars.StarsCollection = Enumerable.Range(0, 3).Select(i => Obj(stars.gameObject, "Star" + i, typeof(Image)).GetComponent<Image>()).ToArray();
             stars.StarText = Txt(stars.gameObject, "StarText");
             stars.RefreshColorsFrame = winFrame;
-            stars.EnabledStarSprite = Art<Sprite>("StarOn", 1)[0];
-            stars.DisabledStarSprite = Art<Sprite>("StarOff", 1)[0];
+            stars.EnabledStarSprite = New<Sprite>("StarOn");
+            stars.DisabledStarSprite = New<Sprite>("StarOff");
 
             var lose = Frame<LoseFrame>("LoseFrame");
             Key(lose, "Menu_Lose").AddComponent<TextColorAnimation>();
@@ -285,7 +286,9 @@ namespace Host
             var testFrame = Obj(_canvas, "TestFrame");
             var level = Obj(testFrame, "TestLevelFrame", typeof(TestLevelFrame));
             var levelFrame = level.GetComponent<TestLevelFrame>();
-            Obj(level, "LevelExists", typeof(Text)).GetComponent<Text>().text = "Level exists";
+            var exists = Obj(level, "LevelExists", typeof(Text));
+            exists.GetComponent<Text>().text = "Level exists";
+            exists.SetActive(false);
             Obj(level, "TestTextLevel", typeof(Text));
             Btn(level, "AddButton", null, levelFrame.OnAdd);
             Btn(level, "AppendLineButton", null, levelFrame.OnAppendLine);
@@ -321,19 +324,30 @@ namespace Host
             }
             foreach (var ball in BallCollection.Balls.Where(b => b != null && (b.State == BallState.Game || b.State == BallState.Dark)))
             {
-                var p = _camera.WorldToScreenPoint(ball.GetWorldPosition());
-                Console.WriteLine("ball {0} type={1} spec={2} state={3} at ({4},{5})", ball.Id, ball.TypeId, ball.SpecState, ball.State, (int)Math.Round(p.x), (int)Math.Round(p.y));
+                Console.WriteLine("ball {0} type={1} spec={2} state={3} at {4}", ball.Id, ball.TypeId, ball.SpecState, ball.State, Point(ball.GetWorldPosition()));
             }
+            var sight = _launcher.GetComponentsInChildren<LineRenderer>().Select(l => Point(l.Positions[0]) + "->" + Point(l.Positions[1]));
+            if (sight.Any())
+            {
+                Console.WriteLine("sight: " + string.Join(" ", sight));
+            }
+            // The queue stays referenced after a game ends; it is shown only while its balls are.
             var queue = QueueBoard.Instanse;
-            if (queue != null && queue.SelectedBall != null)
+            if (queue != null && queue.SelectedBall != null && queue.SelectedBall.gameObject.activeInHierarchy)
             {
                 Console.WriteLine("ready: {0} type={1} spec={2}", queue.SelectedBall.Id, queue.SelectedBall.TypeId, queue.SelectedBall.SpecState);
             }
-            if (queue != null && queue._queue.Count > 0)
+            if (queue != null && queue._queue.Any(b => b != null && b.gameObject.activeInHierarchy))
             {
                 Console.WriteLine("queue: " + string.Join(" ", queue._queue.Select(b => b == null ? "-" : b.TypeId.ToString())));
             }
             Console.WriteLine("== end ==");
+        }
+
+        private static string Point(Vector3 world)
+        {
+            var p = _camera.WorldToScreenPoint(world);
+            return "(" + (int)Math.Round(p.x) + "," + (int)Math.Round(p.y) + ")";
         }
 
         /// <summary>
@@ -376,7 +390,12 @@ namespace Host
 
         private static T[] Art<T>(string name, int count) where T : UnityEngine.Object, new()
         {
-            return Enumerable.Range(0, count).Select(i => new T { name = name + i }).ToArray();
+            return Enumerable.Range(0, count).Select(i => New<T>(name + i)).ToArray();
+        }
+
+        private static T New<T>(string name) where T : UnityEngine.Object, new()
+        {
+            return new T { name = name };
         }
 
         private static GameObject Frame<T>(string name) where T : FrameBase

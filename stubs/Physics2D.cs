@@ -53,10 +53,7 @@ namespace UnityEngine
         internal AVector2 builtCenter;
         internal AVector2 builtSize;
 
-        public Rigidbody2D attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody2D>(); }
-        }
+        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 
         /// <summary>Shape size in world units under the given lossy scale.</summary>
         internal abstract Vector2 ScaledSize(Vector3 scale);
@@ -83,30 +80,16 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
 
-        internal override Vector2 ScaledSize(Vector3 scale)
-        {
-            return new Vector2(radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y)), 1);
-        }
-
-        internal override Fixture Build(Body body, AVector2 center, AVector2 size)
-        {
-            return body.CreateCircle(size.X, 1, center);
-        }
+        internal override Vector2 ScaledSize(Vector3 scale) { return new Vector2(radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y)), 1); }
+        internal override Fixture Build(Body body, AVector2 center, AVector2 size) { return body.CreateCircle(size.X, 1, center); }
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1, 1);
 
-        internal override Vector2 ScaledSize(Vector3 scale)
-        {
-            return new Vector2(size.x * Math.Abs(scale.x), size.y * Math.Abs(scale.y));
-        }
-
-        internal override Fixture Build(Body body, AVector2 center, AVector2 size)
-        {
-            return body.CreateRectangle(size.X, size.Y, 1, center);
-        }
+        internal override Vector2 ScaledSize(Vector3 scale) { return new Vector2(size.x * Math.Abs(scale.x), size.y * Math.Abs(scale.y)); }
+        internal override Fixture Build(Body body, AVector2 center, AVector2 size) { return body.CreateRectangle(size.X, size.Y, 1, center); }
     }
 
     public class Joint2D : Behaviour
@@ -146,10 +129,7 @@ namespace UnityEngine
         public float distance;
         public Vector2 point;
 
-        public Transform transform
-        {
-            get { return collider != null ? collider.transform : null; }
-        }
+        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collision2D
@@ -165,20 +145,9 @@ namespace UnityEngine
     {
         private static readonly string[] names = new string[32];
 
-        public static void SetLayerName(int layer, string name)
-        {
-            names[layer] = name;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return names[layer] ?? string.Empty;
-        }
-
-        public static int NameToLayer(string name)
-        {
-            return name == null ? -1 : Array.IndexOf(names, name);
-        }
+        public static void SetLayerName(int layer, string name) { names[layer] = name; }
+        public static string LayerToName(int layer) { return names[layer] ?? string.Empty; }
+        public static int NameToLayer(string name) { return name == null ? -1 : Array.IndexOf(names, name); }
 
         public static int GetMask(params string[] layerNames)
         {
@@ -232,10 +201,7 @@ namespace UnityEngine
             layerMasks[layer2] = ignore ? layerMasks[layer2] & ~bits1 : layerMasks[layer2] | bits1;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return (layerMasks[layer1] & (1 << layer2)) == 0;
-        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (layerMasks[layer1] & (1 << layer2)) == 0; }
 
         /// <summary>Every collider on the ray (triggers too) whose layer is in the mask, nearest first.</summary>
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = ~(1 << 2))
@@ -309,20 +275,9 @@ namespace UnityEngine
                 fixture.Body.Remove(fixture);
         }
 
-        private static AVector2 ToAether(Vector2 v)
-        {
-            return new AVector2(v.x * Scale, v.y * Scale);
-        }
-
-        private static Vector2 FromAether(AVector2 v)
-        {
-            return new Vector2(v.X / Scale, v.Y / Scale);
-        }
-
-        private static bool Near(AVector2 a, AVector2 b)
-        {
-            return Math.Abs(a.X - b.X) < 1e-5f && Math.Abs(a.Y - b.Y) < 1e-5f;
-        }
+        private static AVector2 ToAether(Vector2 v) { return new AVector2(v.x * Scale, v.y * Scale); }
+        private static Vector2 FromAether(AVector2 v) { return new Vector2(v.X / Scale, v.Y / Scale); }
+        private static bool Near(AVector2 a, AVector2 b) { return Math.Abs(a.X - b.X) < 1e-5f && Math.Abs(a.Y - b.Y) < 1e-5f; }
 
         /// <summary>Moves the body to its transform if a script has moved the transform since the last sync.</summary>
         private static void Place(Body body, Transform t, ref Vector2 lastPosition, ref float lastAngle)
@@ -502,13 +457,17 @@ namespace UnityEngine
             return new Collision2D { collider = other, rigidbody = rb, gameObject = rb != null ? rb.gameObject : other.gameObject };
         }
 
-        /// <summary>Sends to the scripts on the collider's object and, if it is another, on its body's object.</summary>
+        /// <summary>
+        /// Sends to the scripts on the collider's object and, if it is another, on its body's object,
+        /// unless an earlier message of this step has taken the object out of the scene.
+        /// </summary>
         private static void Send(Collider2D collider, string message, object argument)
         {
             var go = collider.gameObject;
-            go.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
             var rb = collider.attachedRigidbody;
-            if (rb != null && rb.gameObject != go)
+            if (go.activeInHierarchy)
+                go.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
+            if (rb != null && rb.gameObject != go && rb.gameObject.activeInHierarchy)
                 rb.gameObject.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
         }
     }

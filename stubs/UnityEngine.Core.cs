@@ -258,7 +258,7 @@ namespace UnityEngine
                 {
                     foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsNotSerialized || (type.Assembly != stubs && !f.IsPublic))
+                        if (f.IsDefined(typeof(NonSerializedAttribute)) || (type.Assembly != stubs && !f.IsPublic))
                         {
                             continue;
                         }
@@ -460,7 +460,13 @@ namespace UnityEngine
             {
                 _fixedTime -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                ForActive(b => Call(b, "FixedUpdate"));
+                ForActive(b =>
+                {
+                    if (b.Started)
+                    {
+                        Call(b, "FixedUpdate");
+                    }
+                });
                 Physics2D.Simulate(Time.fixedDeltaTime);
             }
 
@@ -474,7 +480,13 @@ namespace UnityEngine
                     Call(b, "Start");
                 }
             });
-            ForActive(b => Call(b, "Update"));
+            ForActive(b =>
+            {
+                if (b.Started)
+                {
+                    Call(b, "Update");
+                }
+            });
             foreach (var b in Behaviours.Where(b => b.gameObject.activeInHierarchy).ToList())
             {
                 foreach (var routine in b.Coroutines.ToList())
