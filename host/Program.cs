@@ -70,7 +70,11 @@ namespace Host
                     }
                     else
                     {
+                        // A press and release over the button: the scripts see the release too.
+                        Input.SetMouseButton(0, true);
+                        Frame();
                         button.onClick.Invoke();
+                        Input.SetMouseButton(0, false);
                     }
                     Frame();
                     break;

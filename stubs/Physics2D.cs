@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// A body in the Aether world. The settings are read at every step; velocity (world units per
-    /// second) is kept here between steps, so a kinematic body keeps it without moving by it.
+    /// second) is kept here between steps; a kinematic body neither moves by it nor keeps it.
     /// </summary>
     public class Rigidbody2D : Component
     {
@@ -330,7 +330,9 @@ namespace UnityEngine
             if (body.BodyType != type)
                 body.BodyType = type;
             body.FixedRotation = rb.fixedAngle;
-            body.LinearVelocity = rb.isKinematic ? AVector2.Zero : ToAether(rb.velocity);
+            if (rb.isKinematic)
+                rb.velocity = Vector2.zero;
+            body.LinearVelocity = ToAether(rb.velocity);
             Place(body, rb.transform, ref rb.lastPosition, ref rb.lastAngle);
         }
 

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 namespace Assets.Game.UI.Animations
 {
     /// <summary>
-    /// Fades the screen through this object's Image, opens the win or lose frame while it is dark,
-    /// and fades back.
+    /// Opens the win or lose frame at once (the automatic level tester closes it on its next
+    /// update), then fades the screen through this object's Image and back.
     /// </summary>
     public class FadeAnimation : MonoBehaviour
     {
@@ -43,6 +43,7 @@ namespace Assets.Game.UI.Animations
 
         private IEnumerator Fade(Action showForm)
         {
+            showForm();
             for (float time = 0; time < FadeSeconds; time += Time.deltaTime)
             {
                 SetAlpha(time / FadeSeconds);
@@ -50,7 +51,6 @@ namespace Assets.Game.UI.Animations
             }
 
             SetAlpha(1);
-            showForm();
 
             for (float time = 0; time < FadeSeconds; time += Time.deltaTime)
             {

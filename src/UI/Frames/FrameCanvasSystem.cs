@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Assets.Game.Contracts;
 using Assets.Game.Enums;
+using Assets.Game.Helpers;
 using Assets.Game.Machines;
 using Assets.Game.Queue;
 using Assets.Game.Tools;
@@ -56,9 +57,11 @@ namespace Assets.Game.UI.Frames
             }
 
             // With TestFrame active in the scene its developer frame drives the game, so no frame
-            // is shown here; the frame list is still built for it.
+            // is shown here; the frame list is still built for it, and the sounds are loaded, as
+            // PegiFrame does otherwise.
             if (test.activeSelf)
             {
+                AudioHelper.Init();
                 return;
             }
 

@@ -19,6 +19,7 @@ namespace Assets.Game.UI.Tests
             if (_isTestStarted == false && BallContainer.Instanse != null)
             {
                 GamePrefs.SelectedLevel = 0;
+                _level = GamePrefs.GetLevel(0);
 
                 BallContainer.Instanse.BeginGame(false);
                 BallContainer.Instanse.IsGameBegin = false;
@@ -181,7 +182,7 @@ namespace Assets.Game.UI.Tests
             for (int i = 0; i < BallCollection.Balls.Length; i++)
             {
                 Ball b = BallCollection.Balls[i];
-                if (b == null || b.State == BallState.Disabled)
+                if (b == null || b.State == BallState.Disabled || b.State == BallState.Queue)
                 {
                     continue;
                 }
