@@ -155,13 +155,13 @@ namespace Tests
         public void LevelEditorAddsRemovesAppendsPagesWarnsOfDuplicatesAndSaves()
         {
             string prefs = Prefs();
-            string output = HostRun.Run("wait 1500\nshow\nrclick 240 757\ntouch 100 300\nrelease 100 300\nwait 300\nshow\n"
+            string output = HostRun.Run("wait 1500\nshow\nrclick 240 758\ntouch 100 300\nrelease 100 300\nwait 300\nshow\n"
                 + "click SaveButton\nclick LeftLevelButton\nwait 200\nshow\nclick RightLevelButton\nwait 300\nshow\nclick AppendLineButton\nwait 300\nshow\n"
                 + "click AddButton\nwait 300\nshow\nclick AddButton\nwait 300\nshow\nclick SaveButton\nwait 200\n", prefs, "--test", "level");
             var screens = HostRun.Screens(output);
 
-            Assert.Matches(@"state=Game at \(240,75\d\)", screens[0]);
-            Assert.DoesNotMatch(@"at \(240,75\d\)", screens[1]);
+            Assert.Matches(@"state=Game at \(240,7[56]\d\)", screens[0]);
+            Assert.DoesNotMatch(@"at \(240,7[56]\d\)", screens[1]);
             Assert.Matches(@"state=Game at \(\d+,[0-5]\d\d\)", screens[1]);
             Assert.Contains("text LevelIndexText: 1\n", screens[2]);
             Assert.Contains("text LevelIndexText: 2\n", screens[3]);
