@@ -84,8 +84,7 @@ namespace Tests
             string prefs = HostRun.NewPrefs();
             string next = Shots(2, 380, 500, 400) + "show\n";
             var original = HostRun.Screens(HostRun.Run(Menu + "click PlayButton\nclick CloseButton\nwait 1500\n" + Shots(1, 100, 500, 3000) + "pause\nshow\nresume\n" + next, prefs));
-            // The first release after a restore is swallowed, as the click on Play would be.
-            var restored = HostRun.Screens(HostRun.Run(Menu + "click PlayButton\nwait 100\nshow\n" + Shots(1, 380, 500, 50) + next, prefs));
+            var restored = HostRun.Screens(HostRun.Run(Menu + "click PlayButton\nwait 100\nshow\n" + next, prefs));
 
             Assert.Contains("frames: GameFrame\n", restored[0]);
             Assert.Contains("ready:", original[0]);
