@@ -330,6 +330,9 @@ namespace UnityEngine
             if (body.BodyType != type)
                 body.BodyType = type;
             body.FixedRotation = rb.fixedAngle;
+            // Continuous collision: at 1800 units/s a ball moves a whole ball size per step, and the
+            // engine (which clamps a step's move to 2 of its units) never lets it pass through another.
+            body.IsBullet = true;
             body.LinearVelocity = rb.isKinematic ? AVector2.Zero : ToAether(rb.velocity);
             Place(body, rb.transform, ref rb.lastPosition, ref rb.lastAngle);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Assets.Game.Contracts.Serialize;
 using Assets.Game.Enums;
 
@@ -36,8 +37,9 @@ namespace Assets.Game.Contracts
 
         /// <summary>
         /// Draws a type below TypeCount. While isPressVisible only types that TypeExistInGame allows
-        /// are drawn. With types (the first rows), a draw equal to types[index], the type above, is
-        /// drawn again once, and the iteration refuses the same type twice.
+        /// are drawn. With types (the first rows), the draw avoids the neighbours' types as far as
+        /// the colours allow: types[index-1], the left ball of this row, and types[index] and
+        /// types[index+1], the row before.
         /// </summary>
         public int NextTypeId(bool isPressVisible, int[] types, int index)
         {
@@ -47,9 +49,21 @@ namespace Assets.Game.Contracts
             _nextCount++;
 
             int typeId = random.NextFromQueue(0, _typeCount, isPressVisible);
-            if (types != null && typeId == types[index])
+            if (types != null)
             {
-                typeId = random.NextFromQueue(0, _typeCount, isPressVisible);
+                var free = new List<int>();
+                for (int t = 0; t < _typeCount; t++)
+                {
+                    bool neighbour = (index > 0 && types[index - 1] == t) || types[index] == t || (index + 1 < types.Length && types[index + 1] == t);
+                    if (!neighbour && (!isPressVisible || BallCollection.TypeExistInGame(t)))
+                    {
+                        free.Add(t);
+                    }
+                }
+                if (free.Count > 0)
+                {
+                    typeId = free[random.NextInt(0, free.Count)];
+                }
             }
 
             if (typeId < 0)
