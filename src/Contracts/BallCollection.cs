@@ -155,7 +155,7 @@ namespace Assets.Game.Contracts
             for (int i = 0; i < Balls.Length; i++)
             {
                 var ball = Balls[i];
-                if (ball == null || ball.SpecState == SpecState.None || ball.IsKinematic)
+                if (ball == null || ball.SpecState == SpecState.Simple || ball.IsKinematic)
                     continue;
                 // Only marks the state. The ball keeps its slot and stays in GameCount until
                 // RemoveBall.
@@ -195,7 +195,7 @@ namespace Assets.Game.Contracts
             {
                 var ball = Balls[i];
                 // Uses the same filter as AppendAllSpecBallsToDestroy.
-                if (ball == null || ball.SpecState == SpecState.None || ball.IsKinematic)
+                if (ball == null || ball.SpecState == SpecState.Simple || ball.IsKinematic)
                     continue;
                 return true;
             }
@@ -210,7 +210,7 @@ namespace Assets.Game.Contracts
                 var ball = Balls[i];
                 // Kinematic special balls are checked too. The tick sound plays at most once per
                 // call.
-                if (ball != null && ball.SpecState != SpecState.None)
+                if (ball != null && ball.SpecState != SpecState.Simple)
                 {
                     Balls[i].CheckState();
                     isSpecBallSearch = true;

@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Assets.Game.Contracts;
+using Assets.Game.Enums;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Aiming, matches, combos, special balls, losing and the effects, played through the host, which
+    /// the test answers screen by screen as a player would.
+    /// </summary>
+    public class PlayJobsTests
+    {
+        private const double PxPerUnit = 427 / 230.0;
+
+        private record Ball(int Id, int Type, string Spec, int X, int Y);
+
+        /// <summary>A running host: commands go in, `show` returns the screen.</summary>
+        private sealed class Host : IDisposable
+        {
+            private readonly Process _p;
+            private readonly BlockingCollection<string> _lines = new BlockingCollection<string>();
+            public readonly string Prefs = HostRun.NewPrefs();
+
+            public Host()
+            {
+                var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Path.GetDirectoryName(Prefs) };
+                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--prefs", Prefs })
+                {
+                    info.ArgumentList.Add(arg);
+                }
+                _p = Process.Start(info);
+                _p.OutputDataReceived += (s, e) => { if (e.Data != null) _lines.Add(e.Data); };
+                _p.BeginOutputReadLine();
+            }
+
+            public void Do(string commands) => _p.StandardInput.Write(commands.Replace(";", "\n") + "\n");
+
+            public string Show()
+            {
+                Do("show");
+                var screen = new List<string>();
+                for (string line; _lines.TryTake(out line, 60000) && line != "== end ==";)
+                {
+                    screen.Add(line);
+                }
+                return string.Join("\n", screen) + "\n";
+            }
+
+            public void Dispose()
+            {
+                _p.StandardInput.Close();
+                if (!_p.WaitForExit(10000))
+                {
+                    _p.Kill(true);
+                }
+            }
+        }
+
+        private static List<Ball> Balls(string s) => Regex.Matches(s, @"ball (\d+) type=(\d) spec=(\w+) state=\w+ at \((-?\d+),(-?\d+)\)")
+            .Select(m => new Ball(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), m.Groups[3].Value, int.Parse(m.Groups[4].Value), int.Parse(m.Groups[5].Value))).ToList();
+
+        private static Ball Ready(string s)
+        {
+            var m = Regex.Match(s, @"ready: (\d+) type=(\d) spec=(\w+)");
+            return new Ball(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), m.Groups[3].Value, 240, 102);
+        }
+
+        private static int Number(string s, string text) => int.TryParse(Regex.Match(s, "text " + text + @": \D*(\d+)").Groups[1].Value, out int n) ? n : -1;
+
+        private static double Units(Ball a, Ball b) => Math.Sqrt(Math.Pow(a.X - b.X, 2) + Math.Pow(a.Y - b.Y, 2)) / PxPerUnit;
+
+        private static Host NewGame()
+        {
+            var host = new Host();
+            host.Do("wait 3300;click PlayButton;wait 100;click CloseButton;wait 1200");
+            return host;
+        }
+
+        /// <summary>The lowest ball of the ready type that has a neighbour of its type, else of the ready type, else any.</summary>
+        private static Ball MatchTarget(string s)
+        {
+            int type = Ready(s).Type;
+            var balls = Balls(s).Where(b => b.Type < 7).ToList();
+            return balls.OrderBy(b => b.Type != type).ThenBy(b => !balls.Any(o => o != b && o.Type == type && Units(o, b) < 40)).ThenBy(b => b.Y).First();
+        }
+
+        private static string Wait(Host host, int ms)
+        {
+            host.Do("wait " + ms);
+            return host.Show();
+        }
+
+        private static void Fire(Host host, Ball at, int waitMs) => host.Do($"touch {at.X} {at.Y};release {at.X} {at.Y};wait {waitMs}");
+
+        /// <summary>Fires at the match target until the screen says done; returns that screen.</summary>
+        private static string PlayUntil(Host host, Func<string, bool> done, int shots = 30)
+        {
+            string s = host.Show();
+            for (int i = 0; i < shots && !done(s); i++)
+            {
+                Fire(host, MatchTarget(s), 450);
+                s = host.Show();
+            }
+            Assert.True(done(s), s);
+            return s;
+        }
+
+        [Fact]
+        public void HoldingShowsTheBouncingSightAndEveryNthShotAddsARow()
+        {
+            using var host = NewGame();
+            string s = host.Show();
+            var ready = Ready(s);
+            host.Do("touch 470 160;wait 400");
+            Assert.Equal(4, Regex.Matches(host.Show(), @"\(\d+,\d+\)->").Count);
+            // Released below the launcher: nothing is fired.
+            host.Do("release 240 60;wait 200");
+            s = host.Show();
+            Assert.Equal(ready, Ready(s));
+            Assert.Equal(12, Balls(s).Count);
+
+            var rows = new List<int>();
+            for (int shot = 0; shot < 7; shot++)
+            {
+                // Settled: the score stood still over the last wait.
+                for (int i = 0; i < 5 && Number(s, "ScoreText") != Number(s = Wait(host, 700), "ScoreText"); i++)
+                {
+                }
+                // The last shot stuck one ball size from its nearest ball (unless a match took it).
+                var last = Balls(s).SingleOrDefault(b => b.Id == ready.Id);
+                Assert.True(last == null || Balls(s).Where(b => b != last).Min(b => Units(b, last)) > 28, s);
+                ready = Ready(s);
+                var queue = Regex.Match(s, @"queue: (\d)").Groups[1].Value;
+                var target = Balls(s).OrderBy(b => b.Y).First();
+                host.Do($"touch {target.X} {target.Y};release {target.X} {target.Y}");
+                string fired = host.Show();
+                rows.Add(Balls(fired).Count(b => b.Y > Balls(s).Max(o => o.Y) + 20 && !Balls(s).Any(o => o.Id == b.Id)));
+                Assert.Equal(queue, Ready(fired).Type.ToString());
+                Assert.Contains(Balls(fired), b => b.Id == ready.Id);
+            }
+            // A new top row on the fifth, sixth or seventh shot of level 1.
+            Assert.True(rows.FindIndex(n => n > 5) >= 4 && rows.Count(n => n > 0) == 1, string.Join(" ", rows));
+        }
+
+        [Fact]
+        public void BallFiredAtTheSideWallComesBackWithItsXFlipped()
+        {
+            using var host = NewGame();
+            int id = Ready(host.Show()).Id;
+            host.Do("touch 470 160;release 470 160");
+            var path = new List<Ball>();
+            for (int i = 0; i < 40; i++)
+            {
+                path.AddRange(Balls(host.Show()).Where(b => b.Id == id));
+                host.Do("wait 20");
+            }
+            int right = path.FindIndex(b => b.X > 400);
+            Assert.True(right >= 0 && path.Skip(right).Any(b => b.X < 120), string.Join(" ", path));
+            Assert.True(path.Last().Y > 400);
+        }
+
+        [Fact]
+        public void BallFiredUnderAPairOfItsTypeJoinsThemAndAllThreeAreDestroyed()
+        {
+            using var host = NewGame();
+            string s = host.Show();
+            for (int shot = 0; shot < 30; shot++)
+            {
+                var target = MatchTarget(s);
+                var pair = Balls(s).Where(b => b.Type == Ready(s).Type && Units(b, target) < 40).ToList();
+                Fire(host, target, 700);
+                s = host.Show();
+                if (pair.Count > 1 && pair.All(b => !Balls(s).Any(o => o.Id == b.Id && Units(o, b) < 30)))
+                {
+                    Assert.Matches(@"text Digit: [1-9]", s);
+                    Assert.True(Number(s, "ScoreText") >= 3);
+                    // The refill: rows are added while fewer than 28 balls (with the five queued) remain, until
+                    // the rows of the level are spent and dark rows follow.
+                    Assert.True(Balls(s).Count >= 23 || s.Contains("state=Dark"), s);
+                    return;
+                }
+            }
+            Assert.Fail("no pair of the ready type within 30 shots");
+        }
+
+        [Fact]
+        public void QuickDestroysRaiseTheComboAndAwardSpecialBalls()
+        {
+            using var host = NewGame();
+            bool special = false;
+            PlayUntil(host, s => (special |= Regex.IsMatch(s, "spec=(Bomb|Electro) state=Game")) && Regex.IsMatch(s, @"Combo ([3-9]|\d\d)\ntext Modifier: [12]"), 40);
+        }
+
+        [Fact]
+        public void BombFromTheButtonGoesOffWithItsNeighbours()
+        {
+            using var host = NewGame();
+            host.Do("click FireButton;touch 240 60;release 240 60");
+            string s = host.Show();
+            var bomb = Ready(s);
+            Assert.Equal("Bomb", bomb.Spec);
+            Fire(host, Balls(s).Where(b => b.Type != bomb.Type).OrderBy(b => b.Y).First(), 900);
+            for (int shot = 0; shot < 25; shot++)
+            {
+                s = host.Show();
+                var placed = Balls(s).Single(b => b.Id == bomb.Id && b.Spec == "Bomb");
+                var others = Balls(s).Where(b => b.Type != bomb.Type && Units(b, placed) < 40).ToList();
+                if (others.Any() && Ready(s).Type == bomb.Type)
+                {
+                    Fire(host, placed, 900);
+                    s = host.Show();
+                    if (!Balls(s).Any(b => b.Id == bomb.Id && b.Spec == "Bomb"))
+                    {
+                        Assert.Contains("text Count: 2\n", s);
+                        Assert.Contains(others, b => !Balls(s).Any(o => o.Id == b.Id && Units(o, b) < 45));
+                        return;
+                    }
+                    continue;
+                }
+                // Elsewhere, away from the bomb and balls of the ready type.
+                Fire(host, Balls(s).OrderBy(b => b.Type == Ready(s).Type).ThenByDescending(b => Units(b, placed)).First(), 500);
+            }
+            Assert.Fail("the bomb never met a ball of its type");
+        }
+
+        [Fact]
+        public void ChainReachingTheBallSourceLosesAndTheGameGetsEasier()
+        {
+            using var host = NewGame();
+            string s = host.Show();
+            for (int shot = 0; shot < 100 && !s.Contains("LoseFrame"); shot++)
+            {
+                host.Do("touch 240 400;release 240 400;wait 180");
+                if (shot % 5 == 4)
+                {
+                    s = host.Show();
+                }
+            }
+            host.Do("wait 700");
+            s = host.Show();
+            Assert.Contains("frames: BottomFrame LoseFrame\n", s);
+            Assert.Contains("text Menu_Lose: Level failed\ntext LevelText: Level 1\ntext Menu_FreeBombs: Free bombs\ntext Menu_Replay: Replay\n", s);
+            var prefs = File.ReadAllText(host.Prefs);
+            Assert.Contains("CurrentForceMax=6\n", prefs);
+            Assert.Matches("CurrentBlackBallCount=1.[58]\n", prefs);
+            host.Do("click ReplayButton;wait 1000");
+            s = host.Show();
+            Assert.Contains("frames: GameFrame\n", s);
+            Assert.Equal(12, Balls(s).Count);
+        }
+
+        [Fact]
+        public void ScoreDigitsHideAfterOneAndAHalfSeconds()
+        {
+            using var host = NewGame();
+            string s = PlayUntil(host, t => t.Contains("text Digit:"));
+            // Once the score has stood still for 1.7 s, every digit it put up has hidden itself.
+            string later = Wait(host, 1700);
+            for (int i = 0; i < 10 && Number(s, "ScoreText") != Number(later, "ScoreText"); i++)
+            {
+                s = later;
+                later = Wait(host, 1700);
+            }
+            Assert.DoesNotContain("text Digit:", later);
+        }
+
+        [Fact]
+        public void FirstRowsAvoidTheTypesOfTheirNeighbours()
+        {
+            var random = new RandomBalls(0, BallState.Game, null);
+            var types = new[] { 7, 7, 7, 7, 7, 7, 7, 7 };
+            for (int row = 0; row < 40; row++)
+            {
+                for (int i = 0; i < 7; i++)
+                {
+                    int type = random.NextTypeId(false, types, i);
+                    Assert.DoesNotContain(type, new[] { i > 0 ? types[i - 1] : -1, types[i], types[i + 1] });
+                    if (i > 0)
+                    {
+                        types[i - 1] = type;
+                    }
+                }
+            }
+        }
+    }
+}
