@@ -12,13 +12,10 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Aiming, matches, combos, special balls, losing and the effects, played through the host, which
-    /// the test answers screen by screen as a player would.
+    /// Aiming, matches, combos, special balls, losing and effects, played through the host screen by screen.
     /// </summary>
     public class PlayJobsTests
     {
-        private const double PxPerUnit = 427 / 230.0;
-
         private record Ball(int Id, int Type, string Spec, int X, int Y);
 
         /// <summary>A running host: commands go in, `show` returns the screen.</summary>
@@ -30,51 +27,44 @@ namespace Tests
 
             public Host()
             {
-                var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Path.GetDirectoryName(Prefs) };
-                foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--prefs", Prefs })
-                {
-                    info.ArgumentList.Add(arg);
-                }
-                _p = Process.Start(info);
+                _p = Process.Start(new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--prefs", Prefs })
+                { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = Path.GetDirectoryName(Prefs) });
                 _p.OutputDataReceived += (s, e) => { if (e.Data != null) _lines.Add(e.Data); };
                 _p.BeginOutputReadLine();
             }
 
             public void Do(string commands) => _p.StandardInput.Write(commands.Replace(";", "\n") + "\n");
 
-            public string Show()
+            public string Show(int waitMs = 0)
             {
-                Do("show");
-                var screen = new List<string>();
+                Do(waitMs > 0 ? $"wait {waitMs};show" : "show");
+                string screen = "";
                 for (string line; _lines.TryTake(out line, 60000) && line != "== end ==";)
                 {
-                    screen.Add(line);
+                    screen += line + "\n";
                 }
-                return string.Join("\n", screen) + "\n";
+                return screen;
             }
 
             public void Dispose()
             {
                 _p.StandardInput.Close();
-                if (!_p.WaitForExit(10000))
-                {
-                    _p.Kill(true);
-                }
+                _p.WaitForExit(10000);
+                _p.Kill(true);
             }
         }
 
-        private static List<Ball> Balls(string s) => Regex.Matches(s, @"ball (\d+) type=(\d) spec=(\w+) state=\w+ at \((-?\d+),(-?\d+)\)")
-            .Select(m => new Ball(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), m.Groups[3].Value, int.Parse(m.Groups[4].Value), int.Parse(m.Groups[5].Value))).ToList();
+        private static int N(Match m, int group) => int.TryParse(m.Groups[group].Value, out int n) ? n : -1;
 
-        private static Ball Ready(string s)
-        {
-            var m = Regex.Match(s, @"ready: (\d+) type=(\d) spec=(\w+)");
-            return new Ball(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), m.Groups[3].Value, 240, 102);
-        }
+        private static Ball Parse(Match m) => new Ball(N(m, 1), N(m, 2), m.Groups[3].Value, N(m, 4), N(m, 5));
 
-        private static int Number(string s, string text) => int.TryParse(Regex.Match(s, "text " + text + @": \D*(\d+)").Groups[1].Value, out int n) ? n : -1;
+        private static List<Ball> Balls(string s) => Regex.Matches(s, @"ball (\d+) type=(\d) spec=(\w+) state=\w+ at \((-?\d+),(-?\d+)\)").Select(Parse).ToList();
 
-        private static double Units(Ball a, Ball b) => Math.Sqrt(Math.Pow(a.X - b.X, 2) + Math.Pow(a.Y - b.Y, 2)) / PxPerUnit;
+        private static Ball Ready(string s) => Parse(Regex.Match(s, @"ready: (\d+) type=(\d) spec=(\w+)"));
+
+        private static int Number(string s, string text) => N(Regex.Match(s, "text " + text + @": \D*(\d+)"), 1);
+
+        private static double Units(Ball a, Ball b) => Math.Sqrt(Math.Pow(a.X - b.X, 2) + Math.Pow(a.Y - b.Y, 2)) * 230 / 427;
 
         private static Host NewGame()
         {
@@ -83,7 +73,7 @@ namespace Tests
             return host;
         }
 
-        /// <summary>The lowest ball of the ready type that has a neighbour of its type, else of the ready type, else any.</summary>
+        /// <summary>The lowest ball of the ready type with a neighbour of its type, else of the ready type, else any.</summary>
         private static Ball MatchTarget(string s)
         {
             int type = Ready(s).Type;
@@ -91,13 +81,7 @@ namespace Tests
             return balls.OrderBy(b => b.Type != type).ThenBy(b => !balls.Any(o => o != b && o.Type == type && Units(o, b) < 40)).ThenBy(b => b.Y).First();
         }
 
-        private static string Wait(Host host, int ms)
-        {
-            host.Do("wait " + ms);
-            return host.Show();
-        }
-
-        private static void Fire(Host host, Ball at, int waitMs) => host.Do($"touch {at.X} {at.Y};release {at.X} {at.Y};wait {waitMs}");
+        private static void Fire(Host host, Ball at) => host.Do($"touch {at.X} {at.Y};release {at.X} {at.Y}");
 
         /// <summary>Fires at the match target until the screen says done; returns that screen.</summary>
         private static string PlayUntil(Host host, Func<string, bool> done, int shots = 30)
@@ -105,8 +89,8 @@ namespace Tests
             string s = host.Show();
             for (int i = 0; i < shots && !done(s); i++)
             {
-                Fire(host, MatchTarget(s), 450);
-                s = host.Show();
+                Fire(host, MatchTarget(s));
+                s = host.Show(450);
             }
             Assert.True(done(s), s);
             return s;
@@ -118,19 +102,19 @@ namespace Tests
             using var host = NewGame();
             string s = host.Show();
             var ready = Ready(s);
-            host.Do("touch 470 160;wait 400");
-            Assert.Equal(4, Regex.Matches(host.Show(), @"\(\d+,\d+\)->").Count);
+            host.Do("touch 470 160");
+            Assert.Equal(4, Regex.Matches(host.Show(400), @"\(\d+,\d+\)->").Count);
             // Released below the launcher: nothing is fired.
-            host.Do("release 240 60;wait 200");
-            s = host.Show();
+            host.Do("release 240 60");
+            s = host.Show(200);
             Assert.Equal(ready, Ready(s));
             Assert.Equal(12, Balls(s).Count);
 
             var rows = new List<int>();
             for (int shot = 0; shot < 7; shot++)
             {
-                // Settled: the score stood still over the last wait.
-                for (int i = 0; i < 5 && Number(s, "ScoreText") != Number(s = Wait(host, 700), "ScoreText"); i++)
+                // Settled: the score stood still over a wait.
+                for (int i = 0; i < 5 && Number(s, "ScoreText") != Number(s = host.Show(700), "ScoreText"); i++)
                 {
                 }
                 // The last shot stuck one ball size from its nearest ball (unless a match took it).
@@ -138,8 +122,7 @@ namespace Tests
                 Assert.True(last == null || Balls(s).Where(b => b != last).Min(b => Units(b, last)) > 28, s);
                 ready = Ready(s);
                 var queue = Regex.Match(s, @"queue: (\d)").Groups[1].Value;
-                var target = Balls(s).OrderBy(b => b.Y).First();
-                host.Do($"touch {target.X} {target.Y};release {target.X} {target.Y}");
+                Fire(host, Balls(s).OrderBy(b => b.Y).First());
                 string fired = host.Show();
                 rows.Add(Balls(fired).Count(b => b.Y > Balls(s).Max(o => o.Y) + 20 && !Balls(s).Any(o => o.Id == b.Id)));
                 Assert.Equal(queue, Ready(fired).Type.ToString());
@@ -158,8 +141,7 @@ namespace Tests
             var path = new List<Ball>();
             for (int i = 0; i < 40; i++)
             {
-                path.AddRange(Balls(host.Show()).Where(b => b.Id == id));
-                host.Do("wait 20");
+                path.AddRange(Balls(host.Show(20)).Where(b => b.Id == id));
             }
             int right = path.FindIndex(b => b.X > 400);
             Assert.True(right >= 0 && path.Skip(right).Any(b => b.X < 120), string.Join(" ", path));
@@ -175,14 +157,13 @@ namespace Tests
             {
                 var target = MatchTarget(s);
                 var pair = Balls(s).Where(b => b.Type == Ready(s).Type && Units(b, target) < 40).ToList();
-                Fire(host, target, 700);
-                s = host.Show();
+                Fire(host, target);
+                s = host.Show(700);
                 if (pair.Count > 1 && pair.All(b => !Balls(s).Any(o => o.Id == b.Id && Units(o, b) < 30)))
                 {
                     Assert.Matches(@"text Digit: [1-9]", s);
                     Assert.True(Number(s, "ScoreText") >= 3);
-                    // The refill: rows are added while fewer than 28 balls (with the five queued) remain, until
-                    // the rows of the level are spent and dark rows follow.
+                    // Rows are added while fewer than 28 balls (with the five queued) remain, until dark rows follow.
                     Assert.True(Balls(s).Count >= 23 || s.Contains("state=Dark"), s);
                     return;
                 }
@@ -206,16 +187,17 @@ namespace Tests
             string s = host.Show();
             var bomb = Ready(s);
             Assert.Equal("Bomb", bomb.Spec);
-            Fire(host, Balls(s).Where(b => b.Type != bomb.Type).OrderBy(b => b.Y).First(), 900);
+            Fire(host, Balls(s).Where(b => b.Type != bomb.Type).OrderBy(b => b.Y).First());
             for (int shot = 0; shot < 25; shot++)
             {
-                s = host.Show();
+                s = host.Show(700);
                 var placed = Balls(s).Single(b => b.Id == bomb.Id && b.Spec == "Bomb");
                 var others = Balls(s).Where(b => b.Type != bomb.Type && Units(b, placed) < 40).ToList();
+                // Its type meets it (and its neighbour of that type, if any) while others touch it.
                 if (others.Any() && Ready(s).Type == bomb.Type)
                 {
-                    Fire(host, placed, 900);
-                    s = host.Show();
+                    Fire(host, placed);
+                    s = host.Show(900);
                     if (!Balls(s).Any(b => b.Id == bomb.Id && b.Spec == "Bomb"))
                     {
                         Assert.Contains("text Count: 2\n", s);
@@ -225,7 +207,7 @@ namespace Tests
                     continue;
                 }
                 // Elsewhere, away from the bomb and balls of the ready type.
-                Fire(host, Balls(s).OrderBy(b => b.Type == Ready(s).Type).ThenByDescending(b => Units(b, placed)).First(), 500);
+                Fire(host, Balls(s).OrderBy(b => b.Type == Ready(s).Type).ThenByDescending(b => Units(b, placed)).First());
             }
             Assert.Fail("the bomb never met a ball of its type");
         }
@@ -238,20 +220,16 @@ namespace Tests
             for (int shot = 0; shot < 100 && !s.Contains("LoseFrame"); shot++)
             {
                 host.Do("touch 240 400;release 240 400;wait 180");
-                if (shot % 5 == 4)
-                {
-                    s = host.Show();
-                }
+                s = shot % 5 == 4 ? host.Show() : s;
             }
-            host.Do("wait 700");
-            s = host.Show();
+            s = host.Show(700);
             Assert.Contains("frames: BottomFrame LoseFrame\n", s);
             Assert.Contains("text Menu_Lose: Level failed\ntext LevelText: Level 1\ntext Menu_FreeBombs: Free bombs\ntext Menu_Replay: Replay\n", s);
             var prefs = File.ReadAllText(host.Prefs);
             Assert.Contains("CurrentForceMax=6\n", prefs);
             Assert.Matches("CurrentBlackBallCount=1.[58]\n", prefs);
-            host.Do("click ReplayButton;wait 1000");
-            s = host.Show();
+            host.Do("click ReplayButton");
+            s = host.Show(1000);
             Assert.Contains("frames: GameFrame\n", s);
             Assert.Equal(12, Balls(s).Count);
         }
@@ -261,32 +239,54 @@ namespace Tests
         {
             using var host = NewGame();
             string s = PlayUntil(host, t => t.Contains("text Digit:"));
-            // Once the score has stood still for 1.7 s, every digit it put up has hidden itself.
-            string later = Wait(host, 1700);
-            for (int i = 0; i < 10 && Number(s, "ScoreText") != Number(later, "ScoreText"); i++)
+            // Once the score has stood still for 1.7 s, its digits have hidden themselves.
+            for (int i = 0; i < 10 && Number(s, "ScoreText") != Number(s = host.Show(1700), "ScoreText"); i++)
             {
-                s = later;
-                later = Wait(host, 1700);
             }
-            Assert.DoesNotContain("text Digit:", later);
+            Assert.DoesNotContain("text Digit:", s);
+            // The multiplier hides 2.3 s after its last change.
+            Assert.DoesNotContain("text Modifier:", host.Show(700));
+        }
+
+        [Fact]
+        public void OnlyBombsAndElectroBallsCountAsSpecial()
+        {
+            var balls = BallCollection.Balls;
+            foreach (var spec in new[] { SpecState.Simple, SpecState.Bomb, SpecState.Electro })
+            {
+                balls[(int)spec - 1] = new UnityEngine.GameObject().AddComponent<global::Ball>();
+                balls[(int)spec - 1].SpecState = spec;
+            }
+            try
+            {
+                Assert.True(BallCollection.HasSpecBalls());
+                BallCollection.AppendAllSpecBallsToDestroy();
+                Assert.Equal(new[] { BallState.Queue, BallState.Dead, BallState.Dead }, balls.Take(3).Select(b => b.State));
+                balls[1] = balls[2] = null;
+                Assert.False(BallCollection.HasSpecBalls());
+            }
+            finally
+            {
+                Array.Clear(balls, 0, 3);
+            }
         }
 
         [Fact]
         public void FirstRowsAvoidTheTypesOfTheirNeighbours()
         {
+            // As BallContainer.AppendLine hands them over: the row before, with this row's left neighbour in front.
             var random = new RandomBalls(0, BallState.Game, null);
             var types = new[] { 7, 7, 7, 7, 7, 7, 7, 7 };
-            for (int row = 0; row < 40; row++)
+            for (int n = 0, left = 0; n < 280; n++)
             {
-                for (int i = 0; i < 7; i++)
+                int i = n % 7;
+                if (i > 0)
                 {
-                    int type = random.NextTypeId(false, types, i);
-                    Assert.DoesNotContain(type, new[] { i > 0 ? types[i - 1] : -1, types[i], types[i + 1] });
-                    if (i > 0)
-                    {
-                        types[i - 1] = type;
-                    }
+                    types[i - 1] = left;
                 }
+                left = random.NextTypeId(false, types, i);
+                Assert.DoesNotContain(left, new[] { i > 0 ? types[i - 1] : -1, types[i], types[i + 1] });
+                types[6] = i == 6 ? left : types[6];
             }
         }
     }
