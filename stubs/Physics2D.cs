@@ -330,8 +330,8 @@ namespace UnityEngine
             if (body.BodyType != type)
                 body.BodyType = type;
             body.FixedRotation = rb.fixedAngle;
-            // Continuous collision: at 1800 units/s a ball moves a whole ball size per step, and the
-            // engine (which clamps a step's move to 2 of its units) never lets it pass through another.
+            // Continuous collision: a fired ball (1800 units/s) moves a whole ball size per 0.02 s step
+            // and would otherwise pass into the ball it hits before their triggers join them.
             body.IsBullet = true;
             body.LinearVelocity = rb.isKinematic ? AVector2.Zero : ToAether(rb.velocity);
             Place(body, rb.transform, ref rb.lastPosition, ref rb.lastAngle);
