@@ -330,6 +330,9 @@ namespace UnityEngine
             if (body.BodyType != type)
                 body.BodyType = type;
             body.FixedRotation = rb.fixedAngle;
+            // Continuous collision: a fired ball (1800 units/s) moves a whole ball size per 0.02 s step
+            // and would otherwise pass into the ball it hits before their triggers join them.
+            body.IsBullet = true;
             if (rb.isKinematic)
                 rb.velocity = Vector2.zero;
             body.LinearVelocity = ToAether(rb.velocity);
