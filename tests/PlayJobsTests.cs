@@ -182,34 +182,17 @@ namespace Tests
         [Fact]
         public void BombFromTheButtonGoesOffWithItsNeighbours()
         {
-            using var host = NewGame();
-            host.Do("click FireButton;touch 240 60;release 240 60");
-            string s = host.Show();
-            var bomb = Ready(s);
-            Assert.Equal("Bomb", bomb.Spec);
-            Fire(host, Balls(s).Where(b => b.Type != bomb.Type).OrderBy(b => b.Y).First());
-            for (int shot = 0; shot < 25; shot++)
-            {
-                s = host.Show(700);
-                var placed = Balls(s).Single(b => b.Id == bomb.Id && b.Spec == "Bomb");
-                var others = Balls(s).Where(b => b.Type != bomb.Type && Units(b, placed) < 40).ToList();
-                // Its type meets it (and its neighbour of that type, if any) while others touch it.
-                if (others.Any() && Ready(s).Type == bomb.Type)
-                {
-                    Fire(host, placed);
-                    s = host.Show(900);
-                    if (!Balls(s).Any(b => b.Id == bomb.Id && b.Spec == "Bomb"))
-                    {
-                        Assert.Contains("text Count: 2\n", s);
-                        Assert.Contains(others, b => !Balls(s).Any(o => o.Id == b.Id && Units(o, b) < 45));
-                        return;
-                    }
-                    continue;
-                }
-                // Elsewhere, away from the bomb and balls of the ready type.
-                Fire(host, Balls(s).OrderBy(b => b.Type == Ready(s).Type).ThenByDescending(b => Units(b, placed)).First());
-            }
-            Assert.Fail("the bomb never met a ball of its type");
+            // A ball of type 1 beside the pair of type 0: the bomb, fired at the place under it and the pair's right ball, touches both.
+            var other = ShopJobsTests.Ball(10, LayerType.Balls, BallState.Game, 54, 180);
+            other.TypeId = 1;
+            string shot = "touch 307 704\nwait 100\nrelease 307 704\nwait 100\nshow\nwait 700\nshow\n";
+            var screens = HostRun.Screens(HostRun.Run("wait 3500\nclick PlayButton\nwait 500\nclick FireButton\nwait 100\nshow\n" + shot, ShopJobsTests.Prefs(ShopJobsTests.LastShotSave(other))));
+
+            Assert.Equal("Bomb", Ready(screens[0]).Spec);
+            Assert.Contains("ball 10 type=1 spec=Simple state=Game", screens[0]);
+            Assert.Contains("text Count: 2\n", screens[1]);
+            Assert.DoesNotContain("state=Game", screens[2]);
+            Assert.Contains("state=Dark", screens[2]);
         }
 
         [Fact]

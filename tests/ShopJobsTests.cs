@@ -20,23 +20,23 @@ namespace Tests
         private const string Shot = "touch 240 600\nwait 100\nrelease 240 600\n";
 
         /// <summary>A prefs file of a player past the tutorial, with these lines added.</summary>
-        private static string Prefs(params string[] lines)
+        internal static string Prefs(params string[] lines)
         {
             string prefs = HostRun.NewPrefs();
             File.WriteAllLines(prefs, lines.Append("FirstTutorShowed=True"));
             return prefs;
         }
 
-        private static BallInfo Ball(int id, LayerType layer, BallState state, float x, float y)
+        internal static BallInfo Ball(int id, LayerType layer, BallState state, float x, float y)
         {
             return new BallInfo { Id = id, TypeId = state == BallState.Dark ? 7 : 0, LayerType = layer, State = state, SpecState = SpecState.Simple, IsKinematic = state == BallState.Dark, IsRbKinematic = state != BallState.Game, IsFromQueue = state == BallState.Queue, Position = new Vector3(x, y, 0) };
         }
 
         /// <summary>A save (as GamePrefs.SaveGame writes it) of level 1 with all its rows added: two
-        /// balls of type 0 hang from dark ones above a ready ball and a queue of that type.</summary>
-        private static string LastShotSave()
+        /// balls of type 0 (and any others given) hang from dark ones above a ready ball and a queue of that type.</summary>
+        internal static string LastShotSave(params BallInfo[] others)
         {
-            var balls = new List<BallInfo> { Ball(0, LayerType.Balls, BallState.Game, -18, 180), Ball(1, LayerType.Balls, BallState.Game, 18, 180), Ball(2, LayerType.Queued, BallState.Queue, 0, -175) };
+            var balls = new List<BallInfo>(others) { Ball(0, LayerType.Balls, BallState.Game, -18, 180), Ball(1, LayerType.Balls, BallState.Game, 18, 180), Ball(2, LayerType.Queued, BallState.Queue, 0, -175) };
             balls.AddRange(Enumerable.Range(0, 4).Select(i => Ball(3 + i, LayerType.Queue, BallState.Queue, 36 + 26 * i, -190)));
             balls.AddRange(Enumerable.Range(0, 3).Select(i => Ball(7 + i, LayerType.Balls, BallState.Dark, -36 + 36 * i, 211.18f)));
             var random = new RandomInfo { State = BallState.Game, TypeCount = 4, Seed = 5 };
@@ -45,7 +45,7 @@ namespace Tests
                 PrevLine = Enumerable.Repeat(-1, 8).ToList(), PrevTypes = Enumerable.Repeat(7, 8).ToList(),
                 Randoms = new List<RandomInfo> { new RandomInfo { State = BallState.Queue, GameRandom = random, TypeCount = 4, Seed = 3 }, random },
                 MaxLineCount = 10, LineIndex = 10, CameraPosition = new Vector3(0, 0, -100), CurrentYPosition = 100,
-                TypesExists = Enumerable.Repeat(false, 7).ToList(), Balls = balls, Count = 10, GameCount = 2,
+                TypesExists = Enumerable.Repeat(false, 7).ToList(), Balls = balls, Count = balls.Count, GameCount = balls.Count(b => b.State == BallState.Game),
                 MaxScore = 10, BallCount = 10, MaxBallCount = 10, Queue = new List<int> { 3, 4, 5, 6 }, ForceMax = 5, SelectedBall = 2, IsBallReady = true
             };
             return "SavedGame=" + Convert.ToBase64String(SerializeTool.SerializeSaveGame(save));
