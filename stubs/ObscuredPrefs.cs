@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Text;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
@@ -39,34 +38,13 @@ namespace CodeStage.AntiCheat.ObscuredTypes
                             int split = line.IndexOf('=');
                             if (split > 0)
                             {
-                                _values[line.Substring(0, split)] = Unescape(line.Substring(split + 1));
+                                _values[line.Substring(0, split)] = line.Substring(split + 1);
                             }
                         }
                     }
                 }
                 return _values;
             }
-        }
-
-        private static string Escape(string value)
-        {
-            return value.Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r");
-        }
-
-        private static string Unescape(string value)
-        {
-            var result = new StringBuilder();
-            for (int i = 0; i < value.Length; i++)
-            {
-                char c = value[i];
-                if (c == '\\' && i + 1 < value.Length)
-                {
-                    i++;
-                    c = value[i] == 'n' ? '\n' : value[i] == 'r' ? '\r' : value[i];
-                }
-                result.Append(c);
-            }
-            return result.ToString();
         }
 
         private static void Set(string key, string value)
@@ -93,7 +71,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             var lines = new List<string>();
             foreach (var pair in Values)
             {
-                lines.Add(pair.Key + "=" + Escape(pair.Value));
+                lines.Add(pair.Key + "=" + pair.Value);
             }
             File.WriteAllLines(_filePath, lines);
         }

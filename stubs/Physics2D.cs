@@ -1,6 +1,7 @@
 // Stand-in for the engine's 2D physics (UnityEngine): hands the simulation to the NuGet package Aether.Physics2D.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using nkast.Aether.Physics2D.Dynamics;
 using nkast.Aether.Physics2D.Dynamics.Contacts;
 using nkast.Aether.Physics2D.Dynamics.Joints;
@@ -127,17 +128,12 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public float distance;
-        public Vector2 point;
-
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public class Collision2D
     {
         /// <summary>The other body's object (the other collider's, when it has no body).</summary>
         public GameObject gameObject;
-        public Collider2D collider;
-        public Rigidbody2D rigidbody;
     }
 
     /// <summary>Layer names 0..31 are set by the host; a mask has bit n for layer n.</summary>
@@ -146,7 +142,6 @@ namespace UnityEngine
         private static readonly string[] names = new string[32];
 
         public static void SetLayerName(int layer, string name) { names[layer] = name; }
-        public static string LayerToName(int layer) { return names[layer] ?? string.Empty; }
         public static int NameToLayer(string name) { return name == null ? -1 : Array.IndexOf(names, name); }
 
         public static int GetMask(params string[] layerNames)
@@ -172,27 +167,12 @@ namespace UnityEngine
         internal static readonly List<Rigidbody2D> rigidbodies = new List<Rigidbody2D>();
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
         internal static readonly List<SpringJoint2D> joints = new List<SpringJoint2D>();
-        private static readonly int[] layerMasks = new int[32];
-        private static World world;
-        private static HashSet<(Collider2D, Collider2D)> touching;
-
-        static Physics2D()
-        {
-            ResetWorld();
-        }
+        /// <summary>The layer collision matrix: bit n of entry m set when layers m and n meet; all meet at first.</summary>
+        private static readonly int[] layerMasks = Enumerable.Repeat(-1, 32).ToArray();
+        private static readonly World world = new World(AVector2.Zero);
+        private static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
-
-        /// <summary>Empties the world, the registry and the layer collision matrix (for a fresh scene).</summary>
-        public static void ResetWorld()
-        {
-            world = new World(AVector2.Zero);
-            touching = new HashSet<(Collider2D, Collider2D)>();
-            rigidbodies.Clear();
-            colliders.Clear();
-            joints.Clear();
-            Array.Fill(layerMasks, -1);
-        }
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
@@ -200,8 +180,6 @@ namespace UnityEngine
             layerMasks[layer1] = ignore ? layerMasks[layer1] & ~bits2 : layerMasks[layer1] | bits2;
             layerMasks[layer2] = ignore ? layerMasks[layer2] & ~bits1 : layerMasks[layer2] | bits1;
         }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (layerMasks[layer1] & (1 << layer2)) == 0; }
 
         /// <summary>Every collider on the ray (triggers too) whose layer is in the mask, nearest first.</summary>
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = ~(1 << 2))
@@ -217,7 +195,7 @@ namespace UnityEngine
                 var collider = (Collider2D)fixture.Tag;
                 if ((layerMask & (1 << collider.gameObject.layer)) == 0)
                     return -1;
-                hits.Add(new RaycastHit2D { collider = collider, distance = fraction * distance, point = FromAether(point) });
+                hits.Add(new RaycastHit2D { collider = collider, distance = fraction * distance });
                 return 1;
             }, ToAether(origin), ToAether(origin + direction.normalized * distance));
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
@@ -459,7 +437,7 @@ namespace UnityEngine
         private static Collision2D CollisionWith(Collider2D other)
         {
             var rb = other.attachedRigidbody;
-            return new Collision2D { collider = other, rigidbody = rb, gameObject = rb != null ? rb.gameObject : other.gameObject };
+            return new Collision2D { gameObject = rb != null ? rb.gameObject : other.gameObject };
         }
 
         /// <summary>

@@ -453,7 +453,6 @@ namespace UnityEngine
 
         public static void RunFrame(float deltaSeconds)
         {
-            Time.unscaledDeltaTime = deltaSeconds;
             deltaSeconds = Math.Min(deltaSeconds, 0.1f) * Time.timeScale;
             _fixedTime += deltaSeconds;
             while (_fixedTime >= Time.fixedDeltaTime)

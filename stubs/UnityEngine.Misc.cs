@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         private static readonly Stopwatch _clock = Stopwatch.StartNew();
         public static float deltaTime;
-        public static float unscaledDeltaTime;
         public static float time;
         public static float timeScale = 1;
         public static float fixedDeltaTime = 0.02f;
@@ -35,16 +34,13 @@ namespace UnityEngine
         private static readonly bool[] _buttons = new bool[3];
         private static readonly bool[] _prevButtons = new bool[3];
         private static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _prevKeys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; set; }
         public static Vector3 acceleration { get; set; }
 
         public static bool GetMouseButton(int button) { return _buttons[button]; }
-        public static bool GetMouseButtonDown(int button) { return _buttons[button] && !_prevButtons[button]; }
         public static bool GetMouseButtonUp(int button) { return !_buttons[button] && _prevButtons[button]; }
         public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key) && !_prevKeys.Contains(key); }
 
         public static void SetMouseButton(int button, bool down)
         {
@@ -66,8 +62,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             Array.Copy(_buttons, _prevButtons, _buttons.Length);
-            _prevKeys.Clear();
-            _prevKeys.UnionWith(_keys);
         }
     }
 

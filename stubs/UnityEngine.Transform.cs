@@ -50,13 +50,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
-        public int childCount { get { return _children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return _children[index];
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             return position + rotation * Vector3.Scale(lossyScale, p);
@@ -112,11 +105,6 @@ namespace UnityEngine
                 }
             }
             return t;
-        }
-
-        public Transform Find(string path)
-        {
-            return FindChild(path);
         }
 
         public IEnumerator GetEnumerator()
