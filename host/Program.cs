@@ -107,6 +107,10 @@ namespace Host
                     var key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
                     Input.SetKey(key, true);
                     Frame();
+                    if (w.Length > 2)
+                    {
+                        Command(new[] { "wait", w[2] });
+                    }
                     Input.SetKey(key, false);
                     break;
                 case "pause":

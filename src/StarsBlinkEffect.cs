@@ -145,8 +145,6 @@ public class StarsBlinkEffect : MonoBehaviour {
             StarsCollection[i].sprite = DisabledStarSprite;
         }
 
-        // With zero stars no coroutine runs, so StarText stays empty.
-        if (_result > 0)
-            StartCoroutine(DoAnimation());
+        StartCoroutine(DoAnimation());
     }
 }

@@ -34,6 +34,7 @@ namespace UnityEngine
         private static readonly bool[] _buttons = new bool[3];
         private static readonly bool[] _prevButtons = new bool[3];
         private static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _prevKeys = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; set; }
         public static Vector3 acceleration { get; set; }
@@ -41,6 +42,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return _buttons[button]; }
         public static bool GetMouseButtonUp(int button) { return !_buttons[button] && _prevButtons[button]; }
         public static bool GetKey(KeyCode key) { return _keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key) && !_prevKeys.Contains(key); }
 
         public static void SetMouseButton(int button, bool down)
         {
@@ -62,6 +64,8 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             Array.Copy(_buttons, _prevButtons, _buttons.Length);
+            _prevKeys.Clear();
+            _prevKeys.UnionWith(_keys);
         }
     }
 

@@ -142,7 +142,8 @@ namespace Tests
         public void SettingsSaveTheSlidersAndCycleTheLanguageBothWays()
         {
             string prefs = HostRun.NewPrefs();
-            var screens = HostRun.Screens(HostRun.Run(Menu + "click SettingsButton\nshow\nslide SoundSlider 0.3\nslide MusicSlider 0.9\nclick LeftButton\nshow\nclick RightButton\nclick RightButton\nshow\nclick LangButton\nshow\nclick BackButton\nshow\nclick BackButton\nshow\n", prefs));
+            var screens = HostRun.Screens(HostRun.Run(Menu + "click SettingsButton\nshow\nslide SoundSlider 0.3\nslide MusicSlider 0.9\nclick LeftButton\nshow\nclick RightButton\nclick RightButton\nshow\nclick LangButton\nshow\nclick BackButton\nshow\nclick BackButton\nshow\n"
+                + "click SettingsButton\nclick LangButton\nkey Escape 200\nshow\n", prefs));
 
             Assert.Contains("frames: BottomFrame SettingsFrame\n", screens[0]);
             Assert.Contains("text LangDescription: ENG\n", screens[0]);
@@ -151,6 +152,8 @@ namespace Tests
             Assert.Contains("frames: BottomFrame LanguageFrame\n", screens[3]);
             Assert.Contains("frames: BottomFrame SettingsFrame\n", screens[4]);
             Assert.Contains("frames: BottomFrame SplashFrame\n", screens[5]);
+            // Escape held for a while goes back one frame only.
+            Assert.Contains("frames: BottomFrame SettingsFrame\n", screens[6]);
             string saved = File.ReadAllText(prefs);
             Assert.Contains("SoundVolume=0.3\n", saved);
             Assert.Contains("MusicVolume=0.9\n", saved);

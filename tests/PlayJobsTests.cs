@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Game.Contracts;
 using Assets.Game.Enums;
+using Assets.Game.Tools;
 using Xunit;
 
 namespace Tests
@@ -196,6 +197,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AGroupOfFiveAwardsAnElectroBall()
+        {
+            // The shot straight up joins two pairs of type 0 beside the pair, which here takes types 1 and 2; balls of other types take the award.
+            var others = new[] { (10, 0, -36f, 148.8f), (11, 0, -54f, 180f), (12, 0, 36f, 148.8f), (13, 0, 54f, 180f), (14, 7, -72f, 211.18f), (15, 7, 72f, 211.18f), (16, 3, -90f, 180f), (17, 4, 90f, 180f) }.Select(b =>
+            {
+                var info = ShopJobsTests.Ball(b.Item1, LayerType.Balls, b.Item2 == 7 ? BallState.Dark : BallState.Game, b.Item3, b.Item4);
+                info.TypeId = b.Item2;
+                return info;
+            });
+            var save = DeserializeTool.DeserializeSaveGame(Convert.FromBase64String(ShopJobsTests.LastShotSave(others.ToArray()).Substring("SavedGame=".Length)));
+            save.Balls.Where(b => b.Id < 2).ToList().ForEach(b => b.TypeId = b.Id + 1);
+            var screens = HostRun.Screens(HostRun.Run("wait 3500\nclick PlayButton\nwait 500\nshow\ntouch 240 600\nwait 100\nrelease 240 600\nwait 700\nshow\n", ShopJobsTests.Prefs("SavedGame=" + Convert.ToBase64String(SerializeTool.SerializeSaveGame(save)))));
+
+            Assert.Equal(8, Balls(screens[0]).Count(b => b.Type < 7));
+            Assert.True(Balls(screens[1]).Count(b => b.Type < 7) == 4 && screens[1].Contains("text Digit: 8\n"), screens[1]);
+            Assert.Contains("spec=Electro state=Game", screens[1]);
+            Assert.DoesNotContain("spec=Bomb", screens[1]);
+        }
+
+        [Fact]
         public void ChainReachingTheBallSourceLosesAndTheGameGetsEasier()
         {
             using var host = NewGame();
@@ -215,6 +236,34 @@ namespace Tests
             s = host.Show(1000);
             Assert.Contains("frames: GameFrame\n", s);
             Assert.Equal(12, Balls(s).Count);
+        }
+
+        [Fact]
+        public void TheChainAtTheSourceCountsTheJointsOfEveryLinkedBallOnce()
+        {
+            // Ball 7 hangs from ball 1 of a ring of six around ball 0, ball 8 from ball 2: 16 joints in all.
+            var balls = BallCollection.Balls;
+            var tr = typeof(global::Ball).GetField("_tr", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            for (int i = 0; i < 9; i++)
+            {
+                balls[i] = new UnityEngine.GameObject().AddComponent<global::Ball>();
+                balls[i].Id = i;
+                tr.SetValue(balls[i], balls[i].transform);
+                balls[i].Joints = new JointCollection(balls[i], balls[i].transform, null);
+            }
+            foreach (var (a, b) in new[] { (0, 1), (0, 2), (0, 3), (0, 4), (0, 5), (0, 6), (1, 7), (2, 8) })
+            {
+                balls[a].Joints.AppendJoint(balls[b], null, false);
+                balls[b].Joints.AppendJoint(balls[a], null, false);
+            }
+            try
+            {
+                Assert.Equal(16, balls[7].Joints.GetAllJointCount(new List<JointCollection>(), 15));
+            }
+            finally
+            {
+                Array.Clear(balls, 0, 9);
+            }
         }
 
         [Fact]

@@ -92,7 +92,8 @@ namespace Tests
         public void BombButtonsMakeTheReadyBallSpecialAndAtZeroOpenTheShopOverTheFrozenGame()
         {
             var screens = HostRun.Screens(HostRun.Run("wait 3500\nclick PlayButton\nwait 1500\nclick ElectroButton\nwait 200\nshow\nclick CancelBombButton\nwait 200\nshow\n"
-                + "click FireButton\nwait 200\nshow\n" + Shot + "wait 1500\nshow\nclick FireButton\nwait 1000\nshow\nwait 1000\nshow\nclick BackButton\nwait 300\nshow\n", Prefs("BombCount=1")));
+                + "click FireButton\nwait 200\nshow\n" + Shot + "wait 1500\nshow\nclick FireButton\nwait 1000\nshow\nwait 1000\nshow\nclick BackButton\nwait 300\nshow\n"
+                + "click FireButton\nwait 300\nkey Escape 200\nwait 300\nshow\n", Prefs("BombCount=1")));
 
             Assert.Contains("text Menu_Cancel: Cancel\n", screens[0]);
             Assert.Matches("ready: \\d+ type=\\d spec=Electro", screens[0]);
@@ -107,6 +108,8 @@ namespace Tests
             Assert.NotEmpty(Balls(screens[5]));
             Assert.Contains("frames: GameFrame\n", screens[6]);
             Assert.Contains(ready, screens[6]);
+            // Escape held in the shop goes back to the game only.
+            Assert.Contains("frames: GameFrame\n", screens[7]);
         }
 
         [Fact]

@@ -52,6 +52,7 @@ namespace Assets.Game.Contracts
             if (maxCount <= parents.Count)
                 return parents.Count;
             int count = this.JointCount;
+            parents.Add(this);
 
             for (int i = 0; i < _joints.Length; i++)
             {
@@ -59,9 +60,8 @@ namespace Assets.Game.Contracts
                     continue;
                 var ballId = _joints[i] - 1;
                 var ball = BallCollection.Balls[ballId];
-                if (ball == null || parents.Contains(this))
+                if (ball == null || parents.Contains(ball.Joints))
                     continue;
-                parents.Add(this);
                 count += ball.Joints.GetAllJointCount(parents, maxCount);
             }
             return count;
@@ -95,7 +95,7 @@ namespace Assets.Game.Contracts
             {
                 if (_joints[i] == 0)
                     continue;
-                if (i > 0)
+                if (val.Length > 0)
                     val += ", ";
                 var id = _joints[i] - 1;
                 if (id != -1)

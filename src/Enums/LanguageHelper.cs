@@ -49,7 +49,7 @@ namespace Assets.Game.Enums
             {
                 case "hin":
                     return LanguageCode.hi;
-                case "mys":
+                case "msa":
                     return LanguageCode.ms;
             }
 

@@ -151,6 +151,7 @@ namespace Assets.Game.Enviroments
             RaycastHit2D hit;
             if (!Hit(posFrom, direction, out hit))
             {
+                _lines[index].gameObject.SetActive(false);
                 return false;
             }
 

@@ -182,19 +182,18 @@ namespace Assets.Game.Machines
 
             if (newState == SpecState.Simple)
             {
-                // Any group above 3 balls returns here, so the later branches for bigger groups
-                // are never reached.
-                if (countDied > 3)
+                // The biggest group is checked first, so each size gets its own award.
+                if (countDied > 5 && !GameFrame.Instanse.ShowBoomButton()) 
                 {
-                    AppendRandomBall(SpecState.Bomb);
+                    AppendRandomBall(SpecState.Electro);
                 }
                 else if (countDied > 4)
                 {
                     AppendRandomBall(SpecState.Electro);
                 }
-                else if (countDied > 5 && !GameFrame.Instanse.ShowBoomButton()) 
+                else if (countDied > 3)
                 {
-                    AppendRandomBall(SpecState.Electro);
+                    AppendRandomBall(SpecState.Bomb);
                 }
             }
 

@@ -57,9 +57,8 @@ namespace Assets.Game.UI.Frames
 
         private void Update()
         {
-            // GetKey is true every frame the key is held, but after the first frame the splash
-            // screen replaces this frame, so it acts once.
-            if (Input.GetKey(KeyCode.Escape))
+            // GetKeyDown is true only in the frame the key goes down, so a held key acts once.
+            if (Input.GetKeyDown(KeyCode.Escape))
             {
                 // Escape is ignored while the camera is still moving.
                 if (BallContainer.Instanse.IsCameraPositionChange())

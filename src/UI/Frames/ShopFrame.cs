@@ -22,7 +22,7 @@ namespace Assets.Game.UI.Frames
 
         private void Update()
         {
-			if (Input.GetKey(KeyCode.Escape))
+			if (Input.GetKeyDown(KeyCode.Escape))
 			{
                 FrameCanvasSystem.Instanse.OnCloseButton();
             }

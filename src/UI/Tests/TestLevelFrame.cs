@@ -165,7 +165,7 @@ namespace Assets.Game.UI.Tests
                 if (other.IsEqual(current))
                 {
                     gameObject.transform.FindChild("LevelExists").gameObject.SetActive(true);
-                    return;
+                    break;
                 }
             }
 
