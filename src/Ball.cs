@@ -461,8 +461,9 @@ public class Ball : MonoBehaviour
                 _tr.localScale = new Vector3(1, 1, 1);
                 _tr.rotation = Quaternion.identity;
                 _tr.SetParent(BallContainer.Instanse.transform);
-                // The wall collider goes on layer 13 rather than the Balls layer.
-                _realCollider.gameObject.layer = 13;
+                // The wall collider goes on the BeamCollision layer, which the sight's raycast hits,
+                // rather than the Balls layer.
+                _realCollider.gameObject.layer = (int)LayerType.BeamCollision;
                 break;
             case LayerType.Queued:
                 _rb.mass = 6;

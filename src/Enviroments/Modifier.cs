@@ -1,12 +1,13 @@
 using System;
+using Assets.Game.Machines;
 using TMPro;
 using UnityEngine;
 
 namespace Assets.Game.Enviroments
 {
     /// <summary>
-    /// Shows the combo multiplier text and drives the screen shake; the text hides itself 2300 ms
-    /// after the last change.
+    /// Shows the combo multiplier text and drives the screen shake; the text hides itself once the
+    /// combo step (DestroyBallMachine.ComboStepMs) has passed since the last change.
     /// </summary>
     public class Modifier : MonoBehaviour
     {
@@ -38,7 +39,7 @@ namespace Assets.Game.Enviroments
 
         void Update()
         {
-            if ((DateTime.Now - _lastModifierChanged).TotalMilliseconds > 2300)
+            if ((DateTime.Now - _lastModifierChanged).TotalMilliseconds > DestroyBallMachine.ComboStepMs)
             {
                 Stop();
             }

@@ -68,7 +68,7 @@ namespace Assets.Game.UI.Tests
             if (_isPaused == true)
             {
                 string text = string.Empty;
-                for (int i = 0; i < 8000; i++)
+                for (int i = 0; i < GamePrefs.LevelCount; i++)
                 {
                     string key = "TestLevel_Win_" + i;
                     if (ObscuredPrefs.HasKey(key) == true)
@@ -102,7 +102,7 @@ namespace Assets.Game.UI.Tests
         private void OnGameEnd()
         {
             int level = ObscuredPrefs.GetInt("TestLevel", 0);
-            if (level >= 8000)
+            if (level >= GamePrefs.LevelCount)
             {
                 return;
             }

@@ -4,7 +4,7 @@ namespace Assets.Game.UI.Tests.Contracts
 
     public class BallAnglesCollection
     {
-        private DistanseAngle[] _balls = new DistanseAngle[250];
+        private DistanseAngle[] _balls = new DistanseAngle[BallCollection.MaxBallCount];
 
         public float GetForceAngle(int typeId)
         {
