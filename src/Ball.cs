@@ -266,13 +266,13 @@ public class Ball : MonoBehaviour
                 SpecState spec = SpecState.None;
 
                 // This ball's special state wins over the other ball's when both are set.
-                if (SpecState != SpecState.None && SpecState != 0)
+                if (SpecState != SpecState.None)
                 {
                     spec = SpecState;
                 }
                 else
                 {
-                    if (ball.SpecState != SpecState.None && ball.SpecState != 0)
+                    if (ball.SpecState != SpecState.None)
                     {
                         spec = ball.SpecState;
                     }

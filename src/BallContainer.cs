@@ -372,9 +372,9 @@ public class BallContainer : MonoBehaviour
         }
         else
         {
-            // The fraction is score over MaxBallCount; both are cast to float so it is not
+            // The fraction is score over MaxBallCount; the score is cast to float so it is not
             // truncated by integer division.
-            GamePrefs.AppendResult(GamePrefs.SelectedLevel, PointBar.ScoreModifier, ((float)PointBar.Score / (float)PointBar.MaxBallCount));
+            GamePrefs.AppendResult(GamePrefs.SelectedLevel, PointBar.ScoreModifier, (float)PointBar.Score / PointBar.MaxBallCount);
             GamePrefs.CurrentBlackBallCount += 0.2f;
             if (PointBar.StarCount == 3)
             {

@@ -64,11 +64,9 @@ namespace Assets.Game.Enums
         {
             try
             {
-                AndroidJavaClass currentActivity = new AndroidJavaClass("java.util.Locale");
-                AndroidJavaObject text = currentActivity.CallStatic<AndroidJavaObject>("getDefault");
-                string sysLang = text.Call<string>("getISO3Language");
-
-                return sysLang;
+                AndroidJavaClass localeClass = new AndroidJavaClass("java.util.Locale");
+                AndroidJavaObject locale = localeClass.CallStatic<AndroidJavaObject>("getDefault");
+                return locale.Call<string>("getISO3Language");
             }
             catch (System.Exception)
             {

@@ -104,7 +104,7 @@ namespace Assets.Game.Machines
                 return;
             }
 
-            Ball ball = BallCollection.GetMaxUpdateTime(); ;
+            Ball ball = BallCollection.GetMaxUpdateTime();
             if (ball == null)
             {
                 return;
@@ -152,7 +152,7 @@ namespace Assets.Game.Machines
             // three (capped at 1). For example, 5 balls with no combo give 1 + 0.5 = 1.5, so the
             // score is 8 after rounding.
             float multiply = Math.Min(Modifier.Instanse.SetModifier(_currentCombo), 1);
-            float appendMultMultiply = Math.Min((float)Math.Max(0f, (countDied - 3) * 0.25f), 1);
+            float appendMultMultiply = Math.Min(Math.Max(0f, (countDied - 3) * 0.25f), 1);
 
             multiply = 1 + Math.Max(multiply, appendMultMultiply);
 

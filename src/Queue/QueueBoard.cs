@@ -193,10 +193,9 @@ namespace Assets.Game.Queue
             SelectedBall = null;
             NextQueueBall();
 
-            int ballMax = _forceMax;
             // Adds a line on every _forceMax-th shot. For example, with a max of 5, shots 4, 9, 14
             // and so on (counting from 0) add one.
-            if (ForceCount % ballMax == ballMax - 1)
+            if (ForceCount % _forceMax == _forceMax - 1)
             {
                 BallContainer.Instanse.AppendLine(false);
             }

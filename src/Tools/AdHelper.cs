@@ -242,7 +242,7 @@ namespace Assets.Game.Tools
                 // The Chartboost host object is created once and survives scene loads; the SDK is
                 // set up to send its callbacks to this object by name.
                 _chartBoostGameObject = new GameObject { name = "Chartboost" };
-                var chartboost = _chartBoostGameObject.AddComponent<Chartboost>();
+                _chartBoostGameObject.AddComponent<Chartboost>();
                 CBExternal.init();
                 CBExternal.setGameObjectName(_chartBoostGameObject.name);
                 GameObject.DontDestroyOnLoad(_chartBoostGameObject);

@@ -14,14 +14,12 @@ namespace Assets.Game.Tools
     {
         private static RandomInfo DeserializeRandomInfo(BinaryReader reader)
         {
-            RandomInfo result = null;
             // A leading byte of zero marks a null entry; any other value means the fields follow.
-            var isNull = reader.ReadByte();
-            if (isNull == 0)
+            if (reader.ReadByte() == 0)
             {
-                return result;
+                return null;
             }
-            result = new RandomInfo
+            return new RandomInfo
             {
                 State = (BallState)reader.ReadByte(),
                 GameRandom = DeserializeRandomInfo(reader),
@@ -29,7 +27,6 @@ namespace Assets.Game.Tools
                 Seed = reader.ReadInt32(),
                 NextCount = reader.ReadInt32()
             };
-            return result;
         }
 
         private static BallInfo DeserializeBallInfo(BinaryReader reader)

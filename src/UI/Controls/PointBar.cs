@@ -31,9 +31,9 @@ namespace Assets.Game.UI.Controls
             Score = info.Score;
 
             // Ball bar shows the share of balls used; with 20 of 50 left it is 0.6.
-            float valueBall = 1 - (float)BallCount / (float)MaxBallCount;
+            float valueBall = 1 - (float)BallCount / MaxBallCount;
             // Score bar never exceeds the ball bar.
-            float valueScore = Math.Min(valueBall, (float)(Score / _maxScore));
+            float valueScore = Math.Min(valueBall, Score / _maxScore);
             _values[1].fillAmount = valueBall;
             _values[0].fillAmount = valueScore;
 
@@ -115,8 +115,8 @@ namespace Assets.Game.UI.Controls
         {
             if (_values == null)
                 return;
-            float valueBall = 1 - (float)BallCount / (float)MaxBallCount;
-            float valueScore = Math.Min(valueBall, (float)(Score / _maxScore));
+            float valueBall = 1 - (float)BallCount / MaxBallCount;
+            float valueScore = Math.Min(valueBall, Score / _maxScore);
 
             if (_values[1].fillAmount != valueBall)
             {

@@ -43,17 +43,15 @@ namespace Assets.Game.UI.Frames
             GameObject test = gameObject.transform.FindChild("TestFrame").gameObject;
             if (this._frames == null)
             {
-                FrameBase[] fbs = new FrameBase[11];
-                Transform t = this.gameObject.transform;
+                FrameBase[] frames = new FrameBase[11];
                 // Child objects must be named exactly like FrameTypes values 0 to 10, because each
                 // lookup uses the enum name and the array index is the enum value.
                 for (byte i = 0; i < 11; i++)
                 {
-                    FrameTypes type = (FrameTypes)i;
-                    fbs[i] = t.FindChild(type.ToString()).GetComponent<FrameBase>();
+                    frames[i] = this.gameObject.transform.FindChild(((FrameTypes)i).ToString()).GetComponent<FrameBase>();
                 }
 
-                this._frames = fbs;
+                this._frames = frames;
             }
 
             // With TestFrame active in the scene its developer frame drives the game, so no frame
@@ -73,8 +71,7 @@ namespace Assets.Game.UI.Frames
         {
             for (int index = 0; index < this._frames.Length; index++)
             {
-                FrameBase frameBase = this._frames[index];
-                TranslateHelper.Translate(frameBase.gameObject, true);
+                TranslateHelper.Translate(this._frames[index].gameObject, true);
             }
         }
 

@@ -56,8 +56,7 @@ namespace Assets.Game.UI.Frames
             LanguageCode selectedLanguage = GamePrefs.GetLanguage();
             for (int i = 0; i < this._buttons.Count; i++)
             {
-                LangButton b = this._buttons[i];
-                if (b.Lang == selectedLanguage)
+                if (this._buttons[i].Lang == selectedLanguage)
                 {
                     this._buttons[i].RefreshSelected(this.ActiveSprite, this.ActiveColor);
                 }

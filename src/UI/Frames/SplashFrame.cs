@@ -25,8 +25,7 @@ namespace Assets.Game.UI.Frames
             {
                 AndroidJavaClass cls = new AndroidJavaClass("java.util.Locale");
                 AndroidJavaObject locale = cls.CallStatic<AndroidJavaObject>("getDefault");
-                string language = locale.Call<string>("getLanguage");
-                return language;
+                return locale.Call<string>("getLanguage");
             }
             catch (Exception ex)
             {
