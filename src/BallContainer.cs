@@ -435,8 +435,8 @@ public class BallContainer : MonoBehaviour
 		{
             // Tilting the device bends gravity sideways by up to 26, while the upward pull stays
             // 26.
-            float posX = Input.acceleration.normalized.x * 26f;
-            Physics2D.gravity = new Vector2(posX, 26);
+            float gravityX = Input.acceleration.normalized.x * 26f;
+            Physics2D.gravity = new Vector2(gravityX, 26);
 		}
 	}
 

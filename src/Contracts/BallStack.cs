@@ -9,14 +9,14 @@ namespace Assets.Game.Contracts
     public class BallStack
     {
         public int Count;
-        public Ball[] Index = new Ball[BallCollection.MaxBallCount];
+        public Ball[] Balls = new Ball[BallCollection.MaxBallCount];
 
         public BallStack()
         {
         }
 
         /// <summary>
-        /// Old references stay in Index but are ignored past Count.
+        /// Old references stay in Balls but are ignored past Count.
         /// </summary>
         public void Clear()
         {
@@ -28,7 +28,7 @@ namespace Assets.Game.Contracts
         /// </summary>
         public void Push(Ball ball)
         {
-            Index[Count] = ball;
+            Balls[Count] = ball;
             Count += 1;
         }
 
@@ -36,7 +36,7 @@ namespace Assets.Game.Contracts
         {
             // Callers must ensure Count is above 0.
             Count--;
-            return Index[Count];
+            return Balls[Count];
         }
     }
 }

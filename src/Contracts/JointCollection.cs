@@ -125,7 +125,7 @@ namespace Assets.Game.Contracts
             int maxBallStackIndex = 0;
             while (maxBallStackIndex < BallStack.Count)
             {
-                var sourceBall = BallStack.Index[maxBallStackIndex];
+                var sourceBall = BallStack.Balls[maxBallStackIndex];
                 if (playHit)
                     sourceBall.PlayHit();
                 // Every ball of one hit gets the same timestamp, which GetMaxUpdateTime compares.
@@ -315,7 +315,7 @@ namespace Assets.Game.Contracts
             float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
             for (int i = 0; i < BallStack.Count; i++)
             {
-                var ball = BallStack.Index[i];
+                var ball = BallStack.Balls[i];
                 var worldPos = ball.GetWorldPosition();
                 minX = Math.Min(minX, worldPos.x);
                 minY = Math.Min(minY, worldPos.y);

@@ -31,9 +31,9 @@ namespace Assets.Game.Machines
 
         private int _currentCombo;
 
-        private bool _append1 = false,
-                     _append2 = false,
-                     _append3 = false;
+        private bool _isComboBombAppended = false,
+                     _isComboElectroAppended = false,
+                     _isComboBoomAppended = false;
 
         private DateTime _endTime;
 
@@ -136,9 +136,9 @@ namespace Assets.Game.Machines
             {
                 _currentCombo = 0;
 
-                _append1 = false;
-                _append2 = false;
-                _append3 = false;
+                _isComboBombAppended = false;
+                _isComboElectroAppended = false;
+                _isComboBoomAppended = false;
             }
 
             else
@@ -152,9 +152,9 @@ namespace Assets.Game.Machines
             // three (capped at 1). For example, 5 balls with no combo give 1 + 0.5 = 1.5, so the
             // score is 8 after rounding.
             float multiply = Math.Min(Modifier.Instanse.SetModifier(_currentCombo), 1);
-            float appendMultMultiply = Math.Min(Math.Max(0f, (countDied - 3) * 0.25f), 1);
+            float sizeMultiply = Math.Min(Math.Max(0f, (countDied - 3) * 0.25f), 1);
 
-            multiply = 1 + Math.Max(multiply, appendMultMultiply);
+            multiply = 1 + Math.Max(multiply, sizeMultiply);
 
             if(BallContainer.Instanse.IsPressVisible() && BallCollection.IsBallNotFound())
             {
@@ -198,19 +198,19 @@ namespace Assets.Game.Machines
             }
 
             // Only one combo award per frame, and each award is given once per combo chain.
-            if (_currentCombo > 2 && !_append1)
+            if (_currentCombo > 2 && !_isComboBombAppended)
             {
                 AppendRandomBall(SpecState.Bomb);
-                _append1 = true;
-            } else if (_currentCombo > 4 && !_append2) {
+                _isComboBombAppended = true;
+            } else if (_currentCombo > 4 && !_isComboElectroAppended) {
                 AppendRandomBall(SpecState.Electro);
-                _append2 = true;
-            } else if (_currentCombo > 6 && !_append3) {
+                _isComboElectroAppended = true;
+            } else if (_currentCombo > 6 && !_isComboBoomAppended) {
                 if (!GameFrame.Instanse.ShowBoomButton())
                 {
                     AppendRandomBall(SpecState.Electro);
                 }
-                _append3 = true;
+                _isComboBoomAppended = true;
             }
 
             if (BallContainer.Instanse.IsPressVisible())

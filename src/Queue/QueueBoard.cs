@@ -28,7 +28,7 @@ namespace Assets.Game.Queue
 
         private DateTime _prevEmptyCheckTime;
 
-        private int _forceCount;
+        private int _rapidShotCount;
 
         public int ForceCount;
 
@@ -112,7 +112,7 @@ namespace Assets.Game.Queue
             {
                 Launcher.RayEnd();
 
-                int fireDraintMs = 150;
+                int fireDelayMs = 150;
 
                 // Firing fast while Force-type balls exist lengthens the cooldown: more than 3
                 // quick shots need 350 ms, more than 5 need 500 ms, more than 7 need 600 ms. A
@@ -121,30 +121,30 @@ namespace Assets.Game.Queue
                 {
                     if((now - _prevFire).TotalMilliseconds < 1000)
                     {
-                        _forceCount++;
+                        _rapidShotCount++;
                     }
                     else
                     {
-                        _forceCount = 0;
+                        _rapidShotCount = 0;
                     }
 
-                    if(_forceCount > 3)
+                    if(_rapidShotCount > 3)
                     {
-                        fireDraintMs = 350;
+                        fireDelayMs = 350;
                     }
 
-                    if(_forceCount > 5)
+                    if(_rapidShotCount > 5)
                     {
-                        fireDraintMs = 500;
+                        fireDelayMs = 500;
                     }
 
-                    if(_forceCount > 7)
+                    if(_rapidShotCount > 7)
                     {
-                        fireDraintMs = 600;
+                        fireDelayMs = 600;
                     }
                 }
 
-                if ((now - _prevFire).TotalMilliseconds > fireDraintMs && SelectedBall != null)
+                if ((now - _prevFire).TotalMilliseconds > fireDelayMs && SelectedBall != null)
                 {
                     // Swallows one release after a UI click, so pressing a button does not also
                     // fire.

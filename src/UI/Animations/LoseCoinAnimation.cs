@@ -9,7 +9,7 @@ namespace Assets.Game.UI.Animations
         Transform _tr;
         public float MaxUpAndDown = 2f;
         public float Speed = 200f;
-        float toDegrees = Mathf.PI / 180f;
+        float toRadians = Mathf.PI / 180f;
 	    void Start()
         {
             _tr = gameObject.transform;
@@ -26,7 +26,7 @@ namespace Assets.Game.UI.Animations
 
             // Vertical offset swings between -MaxUpAndDown and +MaxUpAndDown around the start
             // position.
-            Vector3 offset = new Vector3(0, MaxUpAndDown * Mathf.Sin(angle * toDegrees));
+            Vector3 offset = new Vector3(0, MaxUpAndDown * Mathf.Sin(angle * toRadians));
             _tr.localPosition = _beginPos + offset;
         }
     }

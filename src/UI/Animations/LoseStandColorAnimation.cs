@@ -11,7 +11,7 @@ namespace Assets.Game.UI.Animations
         Color _beginColor;
         float maxUpAndDown = 0.18f;
         float speed = 100f;
-        float toDegrees = Mathf.PI / 180f;
+        float toRadians = Mathf.PI / 180f;
         void Start()
         {
             _img = gameObject.GetComponent<Image>();
@@ -27,7 +27,7 @@ namespace Assets.Game.UI.Animations
 
             // Delta swings between -0.18 and +0.18, so each colour channel brightens and darkens
             // by that much around the starting colour.
-            float delta = maxUpAndDown * Mathf.Sin(angle * toDegrees);
+            float delta = maxUpAndDown * Mathf.Sin(angle * toRadians);
             // Alpha is not passed, so the image always ends up fully opaque whatever the starting
             // alpha was.
             _img.color = new Color(_beginColor.r + delta, _beginColor.g + delta, _beginColor.b + delta);

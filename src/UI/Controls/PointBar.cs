@@ -59,10 +59,10 @@ namespace Assets.Game.UI.Controls
             if (_values == null)
             {
                 // Only the first two slots are filled; index 0 is score, 1 is balls.
-                UnityEngine.UI.Image[] me = new UnityEngine.UI.Image[4];
-                me[0]=gameObject.transform.FindChild("Value_0").GetComponent<UnityEngine.UI.Image>();
-                me[1] = gameObject.transform.FindChild("Value_1").GetComponent<UnityEngine.UI.Image>();
-                _values = me;
+                UnityEngine.UI.Image[] values = new UnityEngine.UI.Image[4];
+                values[0]=gameObject.transform.FindChild("Value_0").GetComponent<UnityEngine.UI.Image>();
+                values[1] = gameObject.transform.FindChild("Value_1").GetComponent<UnityEngine.UI.Image>();
+                _values = values;
             }
             
             if (_scoreText == null)

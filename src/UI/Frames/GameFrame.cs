@@ -21,7 +21,7 @@ namespace Assets.Game.UI.Frames
         public static GameFrame Instanse;
         BoomButton _boomButton;
         TextMeshProUGUI _levelText;
-        GameObject _cancelButtonButton;
+        GameObject _cancelButton;
 
         private void OnApplicationPause(bool isPaused)
         {
@@ -84,9 +84,9 @@ namespace Assets.Game.UI.Frames
                 this._boomButton = gameObject.transform.FindChild("BoomButton").GetComponent<BoomButton>();
             }
 
-            if (this._cancelButtonButton == null)
+            if (this._cancelButton == null)
             {
-                this._cancelButtonButton = gameObject.transform.FindChild("CancelBombButton").gameObject;
+                this._cancelButton = gameObject.transform.FindChild("CancelBombButton").gameObject;
             }
 
             this.HideCancelButton();
@@ -139,12 +139,12 @@ namespace Assets.Game.UI.Frames
 
         public void ShowCancelButton()
         {
-            this._cancelButtonButton.SetActive(true);
+            this._cancelButton.SetActive(true);
         }
 
         public void HideCancelButton()
         {
-            this._cancelButtonButton.SetActive(false);
+            this._cancelButton.SetActive(false);
         }
 
         public void DesroyAllBoom()

@@ -63,8 +63,8 @@ namespace Assets.Game.UI.Tests
             BallContainer.Instanse.IsGameBegin = !_isPaused;
             QueueBoard.Instanse.SkipClick = true;
 
-            InputField go = gameObject.transform.FindChild("InputField").GetComponent<InputField>();
-            go.gameObject.SetActive(_isPaused);
+            InputField inputField = gameObject.transform.FindChild("InputField").GetComponent<InputField>();
+            inputField.gameObject.SetActive(_isPaused);
             if (_isPaused == true)
             {
                 string text = string.Empty;
@@ -78,7 +78,7 @@ namespace Assets.Game.UI.Tests
                     }
                 }
 
-                go.text = text;
+                inputField.text = text;
             }
         }
 

@@ -30,11 +30,11 @@ namespace Assets.Game.UI.Tests
             if (Input.GetMouseButtonUp(1))
             {
                 Vector3 touchPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition) - new Vector3(0, 0, -100);
-                RaycastHit2D[] hs = Physics2D.RaycastAll(Vector2.zero, touchPosition, 1000);
-                if (hs.Length > 0)
+                RaycastHit2D[] hits = Physics2D.RaycastAll(Vector2.zero, touchPosition, 1000);
+                if (hits.Length > 0)
                 {
                     List<Ball> balls = new List<Ball>();
-                    foreach (RaycastHit2D hit in hs)
+                    foreach (RaycastHit2D hit in hits)
                     {
                         int id;
                         if (int.TryParse(hit.collider.name, out id) == true)
@@ -192,7 +192,7 @@ namespace Assets.Game.UI.Tests
             }
 
             //сохраняем данные
-            List<byte[]> rows2 = new List<byte[]>();
+            List<byte[]> rows = new List<byte[]>();
 
             foreach (IGrouping<float, Vector2> v in vectors.GroupBy(p => p.y).OrderBy(p => p.Key))
             {
@@ -202,10 +202,10 @@ namespace Assets.Game.UI.Tests
                     row[(int)p.x] = 1;
                 }
 
-                rows2.Add(row);
+                rows.Add(row);
             }
 
-            _level.Rows = rows2;
+            _level.Rows = rows;
             GamePrefs.SaveLevels();
 
             RefreshExistsLevel();
